@@ -1,0 +1,97 @@
+#region Using directives
+
+using System;
+using System.Collections;
+
+using Quaratia.Legacy.Version3_1.DocumentModel.Saving;
+
+#endregion
+
+namespace Quaratia.Legacy.Version3_1.DocumentModel
+{
+	/// <summary>
+	/// Holds a property key and an ordered list of annotation field views.
+	/// </summary>
+	internal class AnnotationFieldSet : PersistableObject
+	{
+		public AnnotationFieldSet( PersistableDocument doc ) :
+			base( doc )
+		{
+			_PropertyKey = new DocumentPropertyKey( doc, "Quaratia:PageFragment" );
+		}
+
+		public AnnotationFieldSet( PersistableDocument doc, System.Guid id ) :
+			base( doc, id )
+		{
+		}
+
+		public void SetPropertyKeyHash( Hashtable propertyKeyHash )
+		{
+			_PropertyKeyHash = propertyKeyHash;
+		}
+
+		public DocumentPropertyKey PropertyKey
+		{
+			get
+			{
+				return _PropertyKey;
+			}
+			set
+			{
+				_PropertyKey = value;
+			}
+		}
+
+		public void AddView( AnnotationFieldView view )
+		{
+			_AnnotationFieldViews.Add( view );
+		}
+
+		public override string TypeName
+		{
+		    get
+		    {
+		        return "Quaratia:AnnotationFieldSet";
+		    }
+		}
+		public override void CommitObjectData()
+		{
+			// The name is always saved as an empty string.
+			AssociatedContext.SaveEntry( "name", new Scalar( "", AssociatedContext.DocumentContext ) );
+			AssociatedContext.SaveEntry( "property-key", new ObjectReference( _PropertyKey, AssociatedContext.DocumentContext ) );
+
+			OrderedList views = new OrderedList( AssociatedContext.DocumentContext );
+			AssociatedContext.SaveEntry( "annotation-field-views", views );
+
+			foreach ( AnnotationFieldView view in _AnnotationFieldViews )
+			{
+				views.SaveEntry( new ObjectReference( view, AssociatedContext.DocumentContext ) );
+			}
+		}
+
+		/// <summary>
+		/// Reads "property-keys", which CommitObjectData never writes, and fills the hash from its
+		/// string keys. The views are not reloaded.
+		/// </summary>
+		public override void LoadObjectData()
+		{
+			// A Hashtable passed through SetPropertyKeyHash takes the place of the default one and
+			// receives these entries.
+			KeyedDictionary propertyKeys = (KeyedDictionary)AssociatedContext.GetEntry( "property-keys" );
+
+			String propertyString;
+			ObjectReference reference;
+			foreach ( Keyable key in propertyKeys.Keys )
+			{
+				propertyString = (string)((Scalar)key).Value;
+				reference = propertyKeys.GetEntry( key ) as ObjectReference;
+				_PropertyKeyHash[ propertyString ] = reference.ReferredObject;
+			}
+		}
+
+		private DocumentPropertyKey _PropertyKey;
+		private Hashtable _PropertyKeyHash = new Hashtable();
+
+		private ArrayList _AnnotationFieldViews = new ArrayList();
+	}
+}

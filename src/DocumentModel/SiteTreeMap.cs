@@ -1,0 +1,38 @@
+using System;
+using Quaratia.Legacy.Version3_1.DocumentModel.Saving;
+
+namespace Quaratia.Legacy.Version3_1.DocumentModel
+{
+	internal class SiteTreeMap : TreeMap
+	{
+		public SiteTreeMap(PersistableDocument doc) : base(doc)
+		{
+		}
+
+		
+		public SiteTreeMap(PersistableDocument doc, Guid id) : base(doc, id)
+		{
+		}
+
+		public override string TypeName
+		{
+			get { return "Quaratia:SiteTreeMap"; }
+		}
+
+		/// <summary>
+		/// Saves the page as an object reference but reloads a Scalar value, so the two sides must
+		/// agree on what is stored.
+		/// </summary>
+		protected override Saveable GetSaveable(object data, DocumentPersistenceContext docCtx)
+		{
+			return new ObjectReference((PersistableObject) data, docCtx);
+		}
+
+		protected override object LoadSaveable(Saveable savedData)
+		{
+			Scalar pageGuid = (Scalar) savedData;
+			return pageGuid.Value;
+		}
+
+	}
+}

@@ -1,0 +1,12 @@
+namespace ModelLegacy.Collections
+{
+	using System.Runtime;
+	using ModelLegacy;
+
+	internal class Algorithms
+	{
+		public Algorithms()
+		{
+		}
+	}
+}
