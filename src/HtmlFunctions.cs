@@ -4,8 +4,6 @@ namespace Quaratia.Legacy.Version3_1
 	using System.Drawing;
 	using System.Text.RegularExpressions;
 
-	using Quaratia.Legacy.Version3_1.DocumentModel.Objects.Analysis;
-	using Quaratia.CommonFramework.Logging;
 
 	internal class HtmlFunctions
 	{

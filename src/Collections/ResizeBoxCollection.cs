@@ -60,7 +60,7 @@ namespace Quaratia.Legacy.Version3_1.Collections
 			get
 			{
 				// Free boxes have no position and can only be found by name.
-				if( pos == ResizeBoxPosition.None )
+				if( pos == ResizeBoxPosition.Free )
 					throw new System.InvalidOperationException("You can't get a free resize box with this operator");
 
 				foreach( ResizeBox elem in this )
@@ -82,7 +82,7 @@ namespace Quaratia.Legacy.Version3_1.Collections
 			{
 				foreach( ResizeBox elem in this )
 				{
-					if( elem.Position == ResizeBoxPosition.None
+					if( elem.Position == ResizeBoxPosition.Free
 						&& elem.Name.Equals( name )
 						)
 						return elem;

@@ -8,10 +8,8 @@ using System.Xml.Serialization;
 using Quaratia.Legacy.Version3_1.Libraries;
 using Quaratia.Legacy.Version3_1.DocumentModel;
 using Quaratia.Legacy.Version3_1.DocumentModel.Generators;
-using Quaratia.Legacy.Version3_1.DocumentModel.Managers;
 using Quaratia.Legacy.Version3_1.DocumentModel.Objects;
 using Quaratia.Legacy.Version3_1.DocumentModel.Saving;
-using Quaratia.Legacy.Version3_1.DocumentModel.Loading;
 using Quaratia.Legacy.Version3_1.Drawing;
 
 

@@ -1517,7 +1517,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 			}
 			SaveVersion3Styles();
 
-			this.AssociatedContext.SaveEntry("parent", new ObjectReference(this._Parent, this.AssociatedContext.DocumentContext));
+			this.AssociatedContext.SaveEntry("parent", new ObjectReference((PersistableObject)this._Parent, this.AssociatedContext.DocumentContext));
 			this.AssociatedContext.SaveEntry("can-be-selected",this._CanBeSelected.ToString());
 			this.AssociatedContext.SaveEntry("allow-move",this._AllowMove.ToString());
 			this.AssociatedContext.SaveEntry("interactionmap", new ObjectReference(this._InteractionMap, this.AssociatedContext.DocumentContext));

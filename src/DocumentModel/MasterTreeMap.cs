@@ -1,5 +1,4 @@
 using System;
-using Quaratia.Legacy.Version3_1.Utility;
 
 namespace Quaratia.Legacy.Version3_1.DocumentModel
 {

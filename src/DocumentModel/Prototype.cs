@@ -9,11 +9,8 @@ using System.Windows.Forms;
 
 using Quaratia.Legacy.Version3_1.DocumentModel.Saving;
 using Quaratia.Legacy.Version3_1.DocumentModel.Objects;
-using Quaratia.Legacy.Version3_1.DocumentModel.Conditions;
 using Quaratia.Legacy.Version3_1.DocumentModel.DiagramEditor;
 using Quaratia.Legacy.Version3_1.Settings;
-using Quaratia.Legacy.Version3_1.Interfaces;
-using Quaratia.Legacy.Version3_1.Utilities;
 
 namespace Quaratia.Legacy.Version3_1.DocumentModel
 {

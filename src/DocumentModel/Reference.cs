@@ -3,18 +3,13 @@ using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 
 using Quaratia.Legacy.Version3_1.Drawing;
-using Quaratia.Legacy.Version3_1.Core;
 using Quaratia.Legacy.Version3_1;
 using Quaratia.Legacy.Version3_1.Libraries;
 using Quaratia.Legacy.Version3_1.DocumentModel;
 using Quaratia.Legacy.Version3_1.DocumentModel.Saving;
 using Quaratia.Legacy.Version3_1.DocumentModel.Objects;
-using Quaratia.Legacy.Version3_1.DocumentModel.Behavior;
-using Quaratia.Legacy.Version3_1.DocumentModel.CloneManager;
-using Quaratia.Legacy.Version3_1.DocumentModel.CloneManager.EventArgs;
 
 using Quaratia.Legacy.Version3_1.DocumentModel.DiagramEditor;
-using Quaratia.Legacy.Version3_1.DocumentModel.DiagramEditor.ToolBoxModel;
 
 namespace Quaratia.Legacy.Version3_1.DocumentModel
 {

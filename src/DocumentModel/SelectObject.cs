@@ -1,6 +1,5 @@
 using System;
 
-using Quaratia.Legacy.Version3_1.DocumentModel.Documents;
 using Quaratia.Legacy.Version3_1.DocumentModel.Saving;
 using Quaratia.Legacy.Version3_1.DocumentModel.Objects.EditorDialogs;
 

@@ -9,10 +9,7 @@ namespace Quaratia.Legacy.Version3_1.Editors
 	using Quaratia.Legacy.Version3_1.DocumentModel.Interaction;
 	using Quaratia.Legacy.Version3_1.DocumentModel.DiagramEditor;
 	using Quaratia.Legacy.Version3_1.DocumentModel.Objects;
-	using Quaratia.Legacy.Version3_1.DocumentModel.Events;
-	using Quaratia.Legacy.Version3_1.DocumentModel.Objects.Analysis;
 	using Quaratia.Legacy.Version3_1.DocumentModel.Saving;
-	using Quaratia.CommonFramework.Logging;
 
 	internal class ControlledRichTextBox : EnhancedRichTextBox, IControlledEditor
 	{

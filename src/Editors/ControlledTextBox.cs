@@ -81,11 +81,11 @@ namespace Quaratia.Legacy.Version3_1.Editors
 			switch (s)
 			{
 				case StringAlignment.Near:
-					return HorizontalAlignment.Left;
+					return System.Windows.Forms.HorizontalAlignment.Left;
 				case StringAlignment.Center:
-					return HorizontalAlignment.Center;
+					return System.Windows.Forms.HorizontalAlignment.Center;
 				case StringAlignment.Far:
-					return HorizontalAlignment.Right;
+					return System.Windows.Forms.HorizontalAlignment.Right;
 				default:
 					throw new InvalidOperationException("never will get here");
 			}

@@ -7,8 +7,6 @@ using Quaratia.Legacy.Version3_1.DocumentModel.Saving;
 
 namespace Quaratia.Legacy.Version3_1.Libraries
 {
-    internal delegate void ElementEventHandler(object sender, ElementEventArgs e);
-
 	internal class ElementEventArgs
 	{
 		ILibraryElement _Element;

@@ -8,7 +8,6 @@ using System.IO;
 
 using Quaratia.Legacy.Version3_1.DocumentModel;
 using Quaratia.Legacy.Version3_1.DocumentModel.Objects;
-using Quaratia.Legacy.Version3_1.DocumentModel.Primitives;
 using Quaratia.Legacy.Version3_1.DocumentModel.Saving;
 
 #endregion

@@ -2,8 +2,8 @@ using System.Drawing;
 
 using Quaratia.Legacy.Version3_1.DocumentModel;
 using Quaratia.Legacy.Version3_1.DocumentModel.Objects;
-using Quaratia.Legacy.Version3_1.DocumentModel.Primitives;
 using Quaratia.Legacy.Version3_1.DocumentModel.Saving;
+using Quaratia.Legacy.Version3_1.Drawing;
 
 namespace Quaratia.Legacy.Version3_1.Libraries
 {

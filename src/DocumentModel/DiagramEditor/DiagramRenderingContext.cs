@@ -6,10 +6,7 @@ using System.Security.Cryptography;
 using Quaratia.Legacy.Version3_1.Drawing;
 using Quaratia.Legacy.Version3_1.DocumentModel;
 using Quaratia.Legacy.Version3_1.DocumentModel.Objects;
-using Quaratia.Legacy.Version3_1.DocumentModel.Documents;
 using Quaratia.Legacy.Version3_1.DocumentModel.Objects.EditorDialogs;
-using Quaratia.Legacy.Version3_1.DocumentModel.UIObjects;
-using Quaratia.Legacy.Version3_1.DocumentModel.Commands;
 
 namespace Quaratia.Legacy.Version3_1.DocumentModel.DiagramEditor {
 	internal class DiagramRenderingContext {

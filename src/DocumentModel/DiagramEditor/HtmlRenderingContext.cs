@@ -7,7 +7,6 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.DiagramEditor
 	using System.Security.Policy;
 
 	using Quaratia.Legacy.Version3_1.DocumentModel.Objects;
-	using Quaratia.CommonFramework.Logging;
 
 	internal class HtmlRenderingContext
 	{

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 
 using Quaratia.Legacy.Version3_1.DocumentModel.Saving;
-using Quaratia.Legacy.Version3_1.Utils;
 
 namespace Quaratia.Legacy.Version3_1.DocumentModel.Generators
 {

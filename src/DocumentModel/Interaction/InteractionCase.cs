@@ -5,12 +5,9 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Interaction
 
 	using Quaratia.Legacy.Version3_1.DocumentModel;
 	using Quaratia.Legacy.Version3_1.DocumentModel.Saving;
-	using Quaratia.Legacy.Version3_1.DocumentModel.Events;
 	using Quaratia.Legacy.Version3_1.DocumentModel.Objects;
 	using Quaratia.Legacy.Version3_1.DocumentModel.DiagramEditor;
-	using Quaratia.CommonFramework.Logging;
 
-	using Quaratia.Legacy.Version3_1.DocumentModel.Objects.Analysis;
 
 	internal class InteractionCase : PersistableObject
 	{

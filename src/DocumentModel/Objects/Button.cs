@@ -24,7 +24,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 		{
 			switch (ctx.Type)
 			{
-				case DiagramRenderType.Gdi:
+				case DiagramRenderType.Graphics:
 					this.Render((Graphics)ctx.Context);
 					break;
 				case DiagramRenderType.Html:
@@ -60,7 +60,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 
 		public override void RenderMove(DiagramRenderingContext ctx)
 		{
-			if (ctx.Type == DiagramRenderType.Gdi)
+			if (ctx.Type == DiagramRenderType.Graphics)
 				this.RenderMove((Graphics)ctx.Context);
 		}
 

@@ -23,7 +23,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects {
 		/// The ComboBox draws first for either output type, and base.Render always runs after it.
 		/// </summary>
 		public override void Render(Quaratia.Legacy.Version3_1.DocumentModel.DiagramEditor.DiagramRenderingContext ctx) {
-      if (ctx.Type == DiagramEditor.DiagramRenderType.Gdi)
+      if (ctx.Type == DiagramEditor.DiagramRenderType.Graphics)
         Render((Graphics)ctx.Context);
       else if (ctx.Type == DiagramEditor.DiagramRenderType.Html)
         Render((DiagramEditor.HtmlRenderingContext)ctx.Context);
@@ -45,7 +45,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects {
 
 
 		public override void RenderMove(Quaratia.Legacy.Version3_1.DocumentModel.DiagramEditor.DiagramRenderingContext ctx) {
-      if (ctx.Type == DiagramEditor.DiagramRenderType.Gdi)
+      if (ctx.Type == DiagramEditor.DiagramRenderType.Graphics)
         RenderMove((Graphics)ctx.Context);
 		}
 		

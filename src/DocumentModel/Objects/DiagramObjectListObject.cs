@@ -5,12 +5,8 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
 using Quaratia.Legacy.Version3_1;
-using Quaratia.Legacy.Version3_1.Utility;
-using Quaratia.Legacy.Version3_1.Logging;
-using Quaratia.Legacy.Version3_1.IO;
 using Quaratia.Legacy.Version3_1.Drawing;
 using Quaratia.Legacy.Version3_1.DocumentModel.Saving;
-using Quaratia.Legacy.Version3_1.DocumentModel.Loading;
 using Quaratia.Legacy.Version3_1.DocumentModel.DiagramEditor;
 using Quaratia.Legacy.Version3_1.DocumentModel.Edit;
 

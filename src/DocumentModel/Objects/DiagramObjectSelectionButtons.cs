@@ -5,11 +5,9 @@ using System.Drawing.Drawing2D;
 
 using Quaratia.Legacy.Version3_1;
 using Quaratia.Legacy.Version3_1.Drawing;
-using Quaratia.Legacy.Version3_1.Logging;
 using Quaratia.Legacy.Version3_1.Editors;
 using Quaratia.Legacy.Version3_1.DocumentModel;
 using Quaratia.Legacy.Version3_1.DocumentModel.Saving;
-using Quaratia.Legacy.Version3_1.DocumentModel.Loading;
 using Quaratia.Legacy.Version3_1.DocumentModel.Edit;
 using Quaratia.Legacy.Version3_1.DocumentModel.DiagramEditor;
 
@@ -220,7 +218,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 		{
 			switch(ctx.Type)
 			{
-				case DiagramRenderType.GraphicsObject:
+				case DiagramRenderType.Graphics:
 					this.Render((Graphics)ctx.Context);
 					break;
 				case DiagramRenderType.Html:
@@ -241,7 +239,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 		{
 			switch(ctx.Type)
 			{
-				case DiagramRenderType.GraphicsObject:
+				case DiagramRenderType.Graphics:
 					this.RenderMove((Graphics)ctx.Context);
 					break;
 			}

@@ -63,7 +63,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 		/// <param name="ctx">Rendering context encapsulating a Graphics object or an HtmlWriter.</param>
 		public override void Render(DiagramRenderingContext ctx)
 		{
-			if (ctx.Type == DiagramRenderType.Graphic)
+			if (ctx.Type == DiagramRenderType.Graphics)
 			{
 				Render((Graphics)ctx.Context);
 			}
@@ -141,7 +141,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 		/// <param name="ctx">Rendering context encapsulating a Graphics object or an HtmlWriterWriter.</param>
 		public override void RenderMove(DiagramRenderingContext ctx)
 		{
-			if (ctx.Type == DiagramRenderType.Graphic)
+			if (ctx.Type == DiagramRenderType.Graphics)
 			{
 				RenderMove((Graphics)ctx.Context);
 			}

@@ -21,7 +21,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 		public Hyperlink(PersistableDocument doc) : base(doc) { Wordwrap = false; }
 		public override void Render(DiagramRenderingContext ctx)
 		{
-			if(ctx.Type==DiagramRenderType.Gdi)
+			if(ctx.Type==DiagramRenderType.Graphics)
 				Render((Graphics)ctx.Context);
 			else if(ctx.Type==DiagramRenderType.Html)
 				Render((HtmlRenderingContext)ctx.Context);
@@ -37,7 +37,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 		}
 		public override void RenderMove(DiagramRenderingContext ctx)
 		{
-			if(ctx.Type==DiagramRenderType.Gdi)
+			if(ctx.Type==DiagramRenderType.Graphics)
 				RenderMove((Graphics)ctx.Context);
 		}
 		private void Render(Graphics gfx)

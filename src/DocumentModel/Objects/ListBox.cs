@@ -36,7 +36,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 		/// </summary>
 		public override void Render(DiagramRenderingContext ctx)
 		{
-			if(ctx.Type == DiagramRenderType.Drawing)
+			if(ctx.Type == DiagramRenderType.Graphics)
 			{
 				Render((Graphics)ctx.Context);
 			}
@@ -70,7 +70,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 		/// </summary>
 		public override void RenderMove(DiagramRenderingContext ctx)
 		{
-			if(ctx.Type == DiagramRenderType.Drawing)
+			if(ctx.Type == DiagramRenderType.Graphics)
 			{
 				RenderMove((Graphics)ctx.Context);
 			}
@@ -126,10 +126,10 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 
 			// Both scroll buttons are square, their height taken from the scrollbar width.
 			DualRectangle upBtn = new DualRectangle(scrollbarRect.X, scrollbarRect.Y, scrollbarRect.Width, scrollbarRect.Width);
-			ControlPaint.DrawScrollButton(gfx, upBtn, ScrollButton.Up, ButtonState.Normal);
+			ControlPaint.DrawScrollButton(gfx, (Rectangle)upBtn, ScrollButton.Up, ButtonState.Normal);
 			
 			DualRectangle downBtn = new DualRectangle(scrollbarRect.X, scrollbarRect.Bottom - scrollbarRect.Width, scrollbarRect.Width, scrollbarRect.Width);
-			ControlPaint.DrawScrollButton(gfx, downBtn, ScrollButton.Down, ButtonState.Normal);
+			ControlPaint.DrawScrollButton(gfx, (Rectangle)downBtn, ScrollButton.Down, ButtonState.Normal);
 			
 			gfx.Restore(gfxState);
 

@@ -4,15 +4,10 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
 using Quaratia.Legacy.Version3_1;
-using Quaratia.Legacy.Version3_1.Core;
 using Quaratia.Legacy.Version3_1.DocumentModel;
 using Quaratia.Legacy.Version3_1.DocumentModel.DiagramEditor;
-using Quaratia.Legacy.Version3_1.DocumentModel.Biz;
-using Quaratia.Legacy.Version3_1.DocumentModel.CloneManager;
-using Quaratia.Legacy.Version3_1.DocumentModel.Behavior;
 using Quaratia.Legacy.Version3_1.DocumentModel.Saving;
 using Quaratia.Legacy.Version3_1.Drawing;
-using Quaratia.Legacy.Version3_1.Model.ExpressionProcessor.Analyzers;
 
 namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 {
@@ -64,7 +59,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 
 		public override void Render( DiagramRenderingContext ctx )
 		{
-			if( ctx.Type == DiagramRenderType.PNG )
+			if( ctx.Type == DiagramRenderType.Graphics )
 				Render( (System.Drawing.Graphics)ctx.Context );
 			else if( ctx.Type == DiagramRenderType.Html )
 				Render( (HtmlRenderingContext)ctx.Context );
@@ -78,7 +73,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 
 		public override void RenderMove( DiagramRenderingContext ctx )
 		{
-			if( ctx.Type == DiagramRenderType.PNG )
+			if( ctx.Type == DiagramRenderType.Graphics )
 				RenderMove( (System.Drawing.Graphics)ctx.Context );
 		}
 
@@ -97,7 +92,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 			DualRectangle selBoxRect = DrawingFunctions.TransformRectangle(
 				CoordinateSpace.Device, CoordinateSpace.World,
 				GetSelectionBoxRectangle( gfx ), gfx );
-			Rectangle deviceRect = selBoxRect;
+			Rectangle deviceRect = (Rectangle)selBoxRect;
 
 			Brush b = new SolidBrush( FillColor );
 			gfx.FillRectangle( b, rect );

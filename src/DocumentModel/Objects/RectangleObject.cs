@@ -56,7 +56,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 
 		public override void Render(DiagramRenderingContext ctx)
 		{
-			if(ctx.Type ==DiagramRenderType.Gdiplus)
+			if(ctx.Type ==DiagramRenderType.Graphics)
 			{
 				Render(((System.Drawing.Graphics)ctx.Context));
 			}
@@ -108,7 +108,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 
 		public override void RenderMove(DiagramRenderingContext ctx)
 		{
-			if(ctx.Type == DiagramRenderType.Gdiplus)
+			if(ctx.Type == DiagramRenderType.Graphics)
 			{
 				this.RenderMove(((System.Drawing.Graphics)ctx.Context));
 			}

@@ -5,11 +5,7 @@ using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 
 
-using Quaratia.Core;
-using Quaratia.Legacy.Version3_1.DocumentModel.Validators;
-using Quaratia.Legacy.Version3_1.DocumentModel.Interactions;
 using Quaratia.Legacy.Version3_1.DocumentModel.DiagramEditor;
-using Quaratia.Legacy.Version3_1.DocumentModel.TreeView;
 using Quaratia.Legacy.Version3_1.Drawing;
 
 namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects {
@@ -325,7 +321,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects {
 		/// </summary>
 		public override void Render( DiagramRenderingContext ctx ) {
 			switch( ctx.Type ) {
-				case DiagramRenderType.GdiPlus:
+				case DiagramRenderType.Graphics:
 					Graphics gfx = (Graphics)ctx.Context;
 					this.Render( gfx );
 					if( ctx.ReferenceMode && ctx.MaskReferenceObjects ) {
@@ -348,7 +344,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects {
 		/// </summary>
 		public override void RenderMove( DiagramRenderingContext ctx ) {
 			switch( ctx.Type ) {
-				case DiagramRenderType.GdiPlus:
+				case DiagramRenderType.Graphics:
 					Graphics gfx = (Graphics)ctx.Context;
 					this.RenderMove( gfx );
 					if( ctx.ReferenceMode && ctx.MaskReferenceObjects ) {

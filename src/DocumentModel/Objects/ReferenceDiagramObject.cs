@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using Quaratia.Legacy.Version3_1.DocumentModel.Types;
 using Quaratia.Legacy.Version3_1.Drawing;
 using Quaratia.Legacy.Version3_1.DocumentModel.DiagramEditor;
 using Quaratia.Legacy.Version3_1.DocumentModel.Saving;
@@ -116,7 +115,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
             // ReferenceMode is set only for the length of this call, so objects drawn inside know
             // they belong to a reference.
             ctx.ReferenceMode = true;
-            if (ctx.Type == DiagramRenderType.Gdi)
+            if (ctx.Type == DiagramRenderType.Graphics)
             {
                 Render(ctx, this.Rectangle);
             }
@@ -137,7 +136,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 
         public override void RenderMove(DiagramRenderingContext ctx)
         {
-            if (ctx.Type == DiagramRenderType.Gdi)
+            if (ctx.Type == DiagramRenderType.Graphics)
                 Render(ctx, this.MovedRectangle);
         }
         

@@ -590,7 +590,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 
 		public override void Render(DiagramRenderingContext ctx)
 		{
-            if (ctx.Type == DiagramRenderType.GDI)
+            if (ctx.Type == DiagramRenderType.Graphics)
                 Render((Graphics)ctx.Context, ctx.MaskHyperlinks);
             else if (ctx.Type == DiagramRenderType.Html)
                 Render((HtmlRenderingContext)ctx.Context);
@@ -606,7 +606,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 
 		public override void RenderMove(DiagramRenderingContext ctx)
 		{
-            if (ctx.Type == DiagramRenderType.GDI)
+            if (ctx.Type == DiagramRenderType.Graphics)
                 RenderMove((Graphics)ctx.Context, ctx.MaskHyperlinks);
 		}
 
@@ -707,7 +707,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 			{
 				ControlledRichTextBox editor = _RTF_EDITOR;
 				Graphics gfx = editor.CreateGraphics();
-				gfx.SetMeasurementPageUnits(ContainingDocument.MeasurementUnits);
+				UnitFunctions.SetMeasurementPageUnits(gfx, ContainingDocument.MeasurementUnits);
 
 				DualRectangle rct = GetTextRectangle(gfx);
 				DualSize size = GetAutoSize(rct.Width);

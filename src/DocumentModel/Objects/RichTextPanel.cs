@@ -43,7 +43,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 
         public override void Render(DiagramRenderingContext ctx)
         {
-            if (ctx.Type == DiagramRenderType.GDI)
+            if (ctx.Type == DiagramRenderType.Graphics)
             {
                 Render((Graphics)ctx.Context);
             }
@@ -159,7 +159,7 @@ src=""{4}"" border=""0"" alt=""""></span>
 
         public override void RenderMove(DiagramRenderingContext ctx)
         {
-            if (ctx.Type == DiagramRenderType.GDI)
+            if (ctx.Type == DiagramRenderType.Graphics)
             {
                 RenderMove((Graphics)ctx.Context);
             }

@@ -785,7 +785,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
         {
             switch(ctx.Type)
             {
-                case DiagramRenderType.GDI:
+                case DiagramRenderType.Graphics:
                     Render((Graphics)ctx.Context);
                     break;
 
@@ -877,7 +877,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
         {
             switch(ctx.Type)
             {
-                case DiagramRenderType.GDI:
+                case DiagramRenderType.Graphics:
                     RenderMove((Graphics)ctx.Context);
                     break;
                     
@@ -1044,8 +1044,8 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
             private ArrayList _ColumnWidthsBefore = null;
             private ArrayList _ColumnWidthsAfter  = null;
 
-            private DualSize _SizeBefore     = null;
-            private DualSize _SizeAfter      = null;
+            private DualSize _SizeBefore;
+            private DualSize _SizeAfter;
 
             private Hashtable _AnnotationsBefore = new Hashtable();
 
@@ -1184,10 +1184,10 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
             private ArrayList _RowSizesAfter     = null;
             private ArrayList _ColSizesBefore    = null;
             private ArrayList _ColSizesAfter     = null;
-            private DualSize _SizeBefore         = null;
-            private DualSize _SizeAfter          = null;
-            private DualPoint _LocationBefore    = null;
-            private DualPoint _LocationAfter     = null;
+            private DualSize _SizeBefore;
+            private DualSize _SizeAfter;
+            private DualPoint _LocationBefore;
+            private DualPoint _LocationAfter;
             
             public BorderMoveEdit(Table t, int index, float delta, BorderType type) : base(t)
             {

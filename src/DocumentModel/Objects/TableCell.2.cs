@@ -4,12 +4,7 @@ using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
 
 using Quaratia.Legacy.Version3_1.Drawing;
-using Quaratia.Legacy.Version3_1.DiagramRendering;
-using Quaratia.Legacy.Version3_1.DocumentModel.Design;
-using Quaratia.Legacy.Version3_1.DocumentModel.Documents;
 using Quaratia.Legacy.Version3_1.DocumentModel.Saving;
-using Quaratia.Legacy.Version3_1.DocumentModel.UIObjects;
-using Quaratia.Legacy.Version3_1.DocumentModel.Objects.RowsAndColumns;
 using Quaratia.Legacy.Version3_1.DocumentModel.DiagramEditor;
 
 namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects {

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using Quaratia.Legacy.Version3_1.Drawing;
 using Quaratia.Legacy.Version3_1.DocumentModel.DiagramEditor;
-using Quaratia.Legacy.Version3_1.DocumentModel.Types;
 
 namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 {

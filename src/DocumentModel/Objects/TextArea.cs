@@ -41,7 +41,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 		}
 		public override void Render(DiagramRenderingContext ctx)
 		{
-			if (ctx.Type == DiagramRenderType.Gdi)
+			if (ctx.Type == DiagramRenderType.Graphics)
 				Render((Graphics)ctx.Context);
 			else if (ctx.Type == DiagramRenderType.Html)
 				Render((HtmlRenderingContext)ctx.Context);
@@ -56,7 +56,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 		}
 		public override void RenderMove(DiagramRenderingContext ctx)
 		{
-			if (ctx.Type == DiagramRenderType.Gdi)
+			if (ctx.Type == DiagramRenderType.Graphics)
 				RenderMove((Graphics)ctx.Context);
 		}
 		private void Render(Graphics gfx)
@@ -76,7 +76,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 		private void Render(Graphics gfx, RectangleF rect)
 		{
 			DualRectangle dr = DrawingFunctions.TransformRectangle(CoordinateSpace.Device, CoordinateSpace.World, rect, gfx);
-			Rectangle r = dr;
+			Rectangle r = (Rectangle)dr;
 			r.Width += 1;
 			r.Height += 1;
 			GraphicsState oldState = gfx.Save();
@@ -93,9 +93,9 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 			DualRectangle scrollbarRect = new DualRectangle(r.X+r.Width-border3dsize.Width-vsbwidth,r.Y+border3dsize.Height, vsbwidth, r.Height-2*border3dsize.Height);
 			gfx.FillRectangle(_ScrollbarBrush,scrollbarRect);
 			DualRectangle upArrowRect=new DualRectangle(scrollbarRect.X,scrollbarRect.Y,scrollbarRect.Width,scrollbarRect.Width);
-			ControlPaint.DrawScrollButton(gfx,upArrowRect,ScrollButton.Up,ButtonState.Normal);
+			ControlPaint.DrawScrollButton(gfx,(Rectangle)upArrowRect,ScrollButton.Up,ButtonState.Normal);
 			DualRectangle downArrowRect=new DualRectangle(scrollbarRect.X,scrollbarRect.Bottom-scrollbarRect.Width,scrollbarRect.Width,scrollbarRect.Width);
-			ControlPaint.DrawScrollButton(gfx,downArrowRect,ScrollButton.Down,ButtonState.Normal);
+			ControlPaint.DrawScrollButton(gfx,(Rectangle)downArrowRect,ScrollButton.Down,ButtonState.Normal);
 			gfx.Restore(oldState);
 		}
 		public override string TypeName

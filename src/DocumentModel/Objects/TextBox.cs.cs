@@ -78,7 +78,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 				System.Drawing.Drawing2D.CoordinateSpace.World,
 				rect,
 				gfx);
-			Rectangle boundsInPx = bounds;
+			Rectangle boundsInPx = (Rectangle)bounds;
 			// Widens the border by one pixel so the sunken edge covers the last row and column of
 			// the filled area.
 			boundsInPx.Width += 1;

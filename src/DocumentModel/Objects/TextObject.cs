@@ -3,11 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 
-using Quaratia.Core;
-using Quaratia.Legacy.Version3_1.DocumentModel.Validators;
-using Quaratia.Legacy.Version3_1.DocumentModel.Interactions;
 using Quaratia.Legacy.Version3_1.DocumentModel.DiagramEditor;
-using Quaratia.Legacy.Version3_1.DocumentModel.TreeView;
 using Quaratia.Legacy.Version3_1.Drawing;
 
 namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects {

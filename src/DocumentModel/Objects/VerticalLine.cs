@@ -4,11 +4,7 @@ using System.Windows.Forms;
 
 
 
-using Quaratia.Core;
-using Quaratia.Legacy.Version3_1.DocumentModel.Validators;
-using Quaratia.Legacy.Version3_1.DocumentModel.Interactions;
 using Quaratia.Legacy.Version3_1.DocumentModel.DiagramEditor;
-using Quaratia.Legacy.Version3_1.DocumentModel.TreeView;
 using Quaratia.Legacy.Version3_1.Drawing;
 
 namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects {
@@ -46,7 +42,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects {
 		/// </summary>
 		public override void Render( DiagramRenderingContext ctx ) {
 			switch( ctx.Type ) {
-				case DiagramRenderType.GdiPlus:
+				case DiagramRenderType.Graphics:
 					this.Render( (Graphics)ctx.Context );
 					break;
 				case DiagramRenderType.Html:
@@ -126,7 +122,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects {
 		#region RenderMove
 		public override void RenderMove( DiagramRenderingContext ctx ) {
 			switch( ctx.Type ) {
-				case DiagramRenderType.GdiPlus:
+				case DiagramRenderType.Graphics:
 					this.RenderMove( (Graphics)ctx.Context );
 					break;
 			}

@@ -7,5 +7,6 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Saving
     {
         Static,
         Dynamic,
+        SaveAndClose,
     }
 }

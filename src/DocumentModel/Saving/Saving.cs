@@ -1,5 +1,4 @@
 using System;
-using Quaratia.Legacy.Version3_1.DocumentModel.Documents;
 
 namespace Quaratia.Legacy.Version3_1.DocumentModel.Saving {
 

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using Quaratia.Legacy.Version3_1.DocumentModel;
-using Quaratia.Legacy.Version3_1.DocumentModel.Documents;
 using Quaratia.Legacy.Version3_1.DocumentModel.Objects;
 
 namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects.EditorDialogs {

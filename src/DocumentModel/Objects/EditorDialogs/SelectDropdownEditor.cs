@@ -118,7 +118,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects.EditorDialogs {
 		private void InitializeComponent() {
 			this.DoneButton = new System.Windows.Forms.Button();
             this.MultipleCheckBox = new System.Windows.Forms.CheckBox();
-            this.SelectObjectCheckList = new Quaratia.Legacy.Version3_1.DocumentModel.Objects.SelectObjectCheckList();
+            this.SelectObjectCheckList = new Quaratia.Legacy.Version3_1.DocumentModel.Objects.EditorDialogs.SelectObjectCheckList();
             this.cancelButton = new System.Windows.Forms.Button();
             this.SuspendLayout();
             // 
