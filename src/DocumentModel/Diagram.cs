@@ -429,7 +429,19 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 			// adds nothing.
 			int shiftRight = (int)(1/ratio) * 4;
 			DualRectangle drawingRect = new DualRectangle(0, 0, width + shiftRight, height +  shiftRight);
-			g.DrawImage(tempMetafile, (Rectangle)new DualRectangle(0, 0, sizeDualSize.Width, sizeDualSize.Height), (Rectangle)drawingRect, GraphicsUnit.Pixel);
+			Rectangle thumbRect = (Rectangle)new DualRectangle(0, 0, sizeDualSize.Width, sizeDualSize.Height);
+			try
+			{
+				g.DrawImage(tempMetafile, thumbRect, (Rectangle)drawingRect, GraphicsUnit.Pixel);
+			}
+			catch (NotImplementedException)
+			{
+				// libgdiplus (Mono) cannot play an EMF metafile back, so the page's own bitmap is
+				// drawn into the same rectangle instead.
+				Bitmap pageBitmap = RenderBitmap(offsetZero, false);
+				g.DrawImage(pageBitmap, thumbRect);
+				pageBitmap.Dispose();
+			}
 			g.Dispose();
 
 			tempMetafile.Dispose();

@@ -426,13 +426,13 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 		private StyleSheet _StyleSheet;
 
 		/// <summary>
-		/// The diagram-object field set takes the stored key for this identifier, which is null if
-		/// the file stored none.
+		/// The diagram-object field set takes the key for this identifier through GetPropertyKey,
+		/// which creates it when the file stored none.
 		/// </summary>
 		public void ConvertFor35Stage1()
 		{
 			_DiagramObjectAnnotationFieldSet = new AnnotationFieldSet(this);
-			_DiagramObjectAnnotationFieldSet.PropertyKey = (DocumentPropertyKey) _PropertyKeyHash["Quaratia::DiagramObject"];
+			_DiagramObjectAnnotationFieldSet.PropertyKey = GetPropertyKey("Quaratia::DiagramObject");
 
 			_PageFragmentAnnotationFieldSet = new AnnotationFieldSet(this);
 			DocumentPropertyKey pageFragmentAnnotationPropertyKey = PageFragmentAnnotationFieldSet.PropertyKey;
