@@ -137,6 +137,9 @@ namespace Quaratia.Legacy.Version3_1.Tests
 			Assert.Equal(
 				new[] { "Quaratia:HtmlPrototypeGeneratorConfiguration", "Quaratia:Word2000SpecificationGeneratorConfiguration", "Quaratia:CsvAnnotationReportGeneratorConfiguration" },
 				root.RefList("generator-configurations").Select(c => c.Type));
+			Item spec = root.Ref("default-specification-configuration");
+			Assert.Equal("Master List", spec["masters-list-section-header"]);
+			Assert.Equal("Masters", spec["master-list-header"]);
 			foreach (Item page in pages.Values)
 			{
 				Item packageInfo = root.RefList("package-infos").Single(p => p["package-id"].Equals(page.Id));

@@ -716,11 +716,8 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Generators
 			//----------
 			AssociatedContext.SaveEntry("show-masters-on-page",
 										new Scalar(_ShowMastersOnPageList.ToString(), AssociatedContext.DocumentContext));
-			// This writes _MasterListHeaderText a second time under another key. Loading reads
-			// "master-list-header" after "masters-list-section-header", so the value stored here
-			// is the one that wins.
 			AssociatedContext.SaveEntry("master-list-header",
-										new Scalar(_MasterListHeaderText, AssociatedContext.DocumentContext));
+										new Scalar(_MastersOnPageListHeaderText, AssociatedContext.DocumentContext));
 
 			//----------
 			AssociatedContext.SaveEntry("show-rollovers-on-page",
@@ -830,9 +827,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Generators
 
 			//----------
 			_ShowMastersOnPageList		=	bool.Parse( ((Scalar) AssociatedContext.GetEntry("show-masters-on-page"	)).Value.ToString()	);
-			// This overwrites the value loaded from "masters-list-section-header" just above,
-			// because both entries load into the same field.
-			_MasterListHeaderText	=	(string)	((Scalar) AssociatedContext.GetEntry("master-list-header"	)).Value;
+			_MastersOnPageListHeaderText	=	(string)	((Scalar) AssociatedContext.GetEntry("master-list-header"	)).Value;
 
 			//----------
 			_ShowImagesWithRolloverOnPage	=	bool.Parse( ((Scalar) AssociatedContext.GetEntry("show-rollovers-on-page"	)).Value.ToString()	);
