@@ -39,28 +39,29 @@ namespace Quaratia.Legacy.Version3_1.Tests
 	{
 	}
 
-	public class ConvertedVersion3
+	/// <summary>
+	/// A legacy document written from its description and converted once for a test class.
+	/// </summary>
+	public abstract class ConvertedFile
 	{
 		internal readonly ConvertedDocument Document;
 
-		public ConvertedVersion3()
+		protected ConvertedFile(string description)
 		{
-			string source = LegacyDocumentWriter.WriteData("Version3Document");
+			string source = LegacyDocumentWriter.WriteData(description);
 			Document = ConvertedDocument.Convert(source);
 			File.Delete(source);
 		}
 	}
 
-	public class ConvertedVersion2
+	public class ConvertedVersion3 : ConvertedFile
 	{
-		internal readonly ConvertedDocument Document;
+		public ConvertedVersion3() : base("Version3Document") {}
+	}
 
-		public ConvertedVersion2()
-		{
-			string source = LegacyDocumentWriter.WriteData("Version2Document");
-			Document = ConvertedDocument.Convert(source);
-			File.Delete(source);
-		}
+	public class ConvertedVersion2 : ConvertedFile
+	{
+		public ConvertedVersion2() : base("Version2Document") {}
 	}
 
 	internal static class Converted
