@@ -146,7 +146,7 @@ namespace Quaratia.Legacy.Version3_1.Tests
 		private void WriteXmlReference(string id, XmlWriter w)
 		{
 			w.WriteStartElement("Reference");
-			w.WriteAttributeString("UniqueIdentifier", (id.Length == 0 ? Guid.Empty : Id(id)).ToString());
+			w.WriteAttributeString("UniqueIdentifier", Id(id).ToString());
 			w.WriteEndElement();
 		}
 
@@ -227,7 +227,7 @@ namespace Quaratia.Legacy.Version3_1.Tests
 			{
 				case "Reference":
 					w.Write(3);
-					w.Write((e.GetAttribute("Id").Length == 0 ? Guid.Empty : Id(e.GetAttribute("Id"))).ToByteArray());
+					w.Write(Id(e.GetAttribute("Id")).ToByteArray());
 					break;
 				case "List":
 					List<XmlElement> items = new List<XmlElement>(Elements(e));
