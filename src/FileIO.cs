@@ -19,11 +19,9 @@ namespace Quaratia.Legacy.Version3_1
 		public static bool IsLegacyFile(string fileName)
 		{
 			// Both format checks read the same stream.
-			Stream s = File.OpenRead(fileName);
-			bool result = (DocumentSaving.IsUbiquityVersion3Document(s) ||
-				DocumentSaving.IsUbiquityVersion2Document(s));
-			s.Close();
-			return result;
+			using (Stream s = File.OpenRead(fileName))
+				return (DocumentSaving.IsUbiquityVersion3Document(s) ||
+					DocumentSaving.IsUbiquityVersion2Document(s));
 		}
 
 		public static void Step1PrepareFiles()

@@ -31,10 +31,13 @@ namespace Quaratia.Legacy.Version3_1
 			reg = new Regex(@"<object[^>]*>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 			final = reg.Replace(final, "");
 
-			reg = new Regex(@"([^a-z])on[a-z_0-9]+=[""'][^""]+[""']");
+			reg = new Regex(@"<script[^>]*>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+			final = reg.Replace(final, "");
+
+			reg = new Regex(@"([^a-z])on[a-z_0-9]+=[""'][^""]+[""']", RegexOptions.IgnoreCase);
 			final = reg.Replace(final, @"$1");
 
-			reg = new Regex(@"([^a-z])on[a-z_0-9]+=[^ ]+");
+			reg = new Regex(@"([^a-z])on[a-z_0-9]+=[^ ]+", RegexOptions.IgnoreCase);
 			final = reg.Replace(final, @"$1");
 
 			// Removing the base tag keeps frame references pointing at the parent page.

@@ -70,18 +70,24 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 		}
 
 		/// <summary>
-		/// Reads "property-keys", which CommitObjectData never writes, and fills the hash from its
-		/// string keys. The views are not reloaded.
+		/// Reads the property key and the views that CommitObjectData writes, and fills the hash
+		/// from the string keys of a "property-keys" entry where there is one.
 		/// </summary>
 		public override void LoadObjectData()
 		{
+			_PropertyKey = (DocumentPropertyKey)((ObjectReference)AssociatedContext.GetEntry( "property-key" )).ReferredObject;
+			foreach ( ObjectReference view in ((OrderedList)AssociatedContext.GetEntry( "annotation-field-views" )).Entries )
+			{
+				_AnnotationFieldViews.Add( view.ReferredObject );
+			}
+
 			// A Hashtable passed through SetPropertyKeyHash takes the place of the default one and
 			// receives these entries.
 			KeyedDictionary propertyKeys = (KeyedDictionary)AssociatedContext.GetEntry( "property-keys" );
 
 			String propertyString;
 			ObjectReference reference;
-			foreach ( Keyable key in propertyKeys.Keys )
+			foreach ( Keyable key in (propertyKeys == null) ? new Keyable[0] : propertyKeys.Keys )
 			{
 				propertyString = (string)((Scalar)key).Value;
 				reference = propertyKeys.GetEntry( key ) as ObjectReference;

@@ -484,9 +484,9 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 			MemoryStream s = new MemoryStream();
 			Metafile mf = new Metafile(s, handle);
 
-			// The size choice runs the other way from RenderBitmap: offsetZero keeps the Right and
-			// Bottom extent here, and the other case uses only the width and height.
-			SizeF size = (offsetZero) ? new SizeF(renderRect.Right, renderRect.Bottom) : new SizeF(renderRect.Width, renderRect.Height);
+			// As in RenderBitmap: offsetZero uses only the width and height, and the other case
+			// keeps the Right and Bottom extent.
+			SizeF size = (offsetZero) ? new SizeF(renderRect.Width, renderRect.Height) : new SizeF(renderRect.Right, renderRect.Bottom);
 
 			RenderImage(mf, offsetZero, (PointF)renderRect.Location, size, Color.White);
 
@@ -765,7 +765,8 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 
 		/// <summary>
 		/// An annotated object has its annotation removed, and the annotation-removed handler then
-		/// refreshes the list. An object with only links refreshes the list directly.
+		/// refreshes the list. An object with only links, or a container whose children may be
+		/// annotated, refreshes the list directly.
 		/// </summary>
 		private void DiagramObjects_Removed(object sender, CollectionChangedEventArgs e)
 		{
@@ -779,7 +780,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 			{
 				ContainingDocument.RemoveAnnotation(obj);
 			}
-			else if (obj.HasLinks(false))
+			else if (obj.HasLinks(false) || obj is IDiagramObjectContainer)
 			{
 				UpdateAnnLinkList();
 			}
@@ -1039,8 +1040,8 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 			d._AnnLinkList = new DiagramObjectCollection();
 
 			// get rid of events
-			this.AnnLinkListUpdated = null;
-			this.ActiveTemplateChanged = null;
+			d.AnnLinkListUpdated = null;
+			d.ActiveTemplateChanged = null;
 
 			d._DiagramObjects = new DiagramObjectCollection();
 

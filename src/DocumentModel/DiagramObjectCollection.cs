@@ -244,26 +244,26 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
             OnOrderChanged(new OrderChangedEventArgs(c));
         }
         /// <summary>
-        /// Runs from the lowest index up in the loop's reverse order, so adjacent selected objects
-        /// do not swap with each other.
+        /// Runs from the lowest index up, so adjacent selected objects do not swap with each other.
         /// </summary>
         public void SendBackOneLevel(DiagramObjectCollection c)
         {
             int[] indices = GetIndiciesOfObjects(c);
             Array.Sort<int>(indices);
-            for (int i = indices.Length - 1; i >= 0; i--)
+            for (int i = 0; i < indices.Length; i++)
                 SendBackOneLevel(indices[i], false);
             OnOrderChanged(new OrderChangedEventArgs(c));
         }
         /// <summary>
-        /// Each object is swapped with the one above it. Only a single event is raised, for the
+        /// Each object is swapped with the one above it, from the highest index down, so adjacent
+        /// selected objects do not swap with each other. Only a single event is raised, for the
         /// whole set, after all moves.
         /// </summary>
         public void BringForwardOneLevel(DiagramObjectCollection c)
         {
             int[] indices = GetIndiciesOfObjects(c);
             Array.Sort<int>(indices);
-            for (int i = 0; i < indices.Length; i++)
+            for (int i = indices.Length - 1; i >= 0; i--)
                 BringForwardOneLevel(indices[i], false);
             OnOrderChanged(new OrderChangedEventArgs(c));
         }

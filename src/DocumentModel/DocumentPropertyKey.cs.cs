@@ -220,13 +220,14 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 			OnChanged(EventArgs.Empty);
 		}
 		/// <summary>
-		/// Renaming changes the name on the item, so the map is rebuilt from slot 0. The entry
-		/// under the old name is not removed by this rebuild.
+		/// Renaming changes the name on the item, so the entry under the old name is removed and
+		/// the map is rebuilt from slot 0.
 		/// </summary>
 		public void RenameProperty(string oldName, string newName)
 		{
 			int index = (int)_NameIndexMap[oldName];
 			((DocumentPropertyKeyItem)(_KeyItems[index])).PropertyName.Name = newName;
+			_NameIndexMap.Remove(oldName);
 			ResetNameIndexMap(0);
 			OnChanged(EventArgs.Empty);
 		}

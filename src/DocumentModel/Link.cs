@@ -52,6 +52,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 			{
 				newTarget = currentTarget.Copy( newDoc );
 				returnVal._TargetArray.Add( newTarget );
+				newTarget.TextChanged += new EventHandler( returnVal.Target_TextChanged );
 			}
 
 			return returnVal;

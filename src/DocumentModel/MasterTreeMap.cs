@@ -56,6 +56,10 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 
 		protected override object LoadSaveable(Quaratia.Legacy.Version3_1.DocumentModel.Saving.Saveable savedData)
 		{
+			if(savedData is Quaratia.Legacy.Version3_1.DocumentModel.Saving.ObjectReference)
+			{
+				return ((Quaratia.Legacy.Version3_1.DocumentModel.Saving.ObjectReference) savedData).ReferredObject;
+			}
 			Quaratia.Legacy.Version3_1.DocumentModel.Saving.Scalar s = (Quaratia.Legacy.Version3_1.DocumentModel.Saving.Scalar) savedData;
 			return s.Value;
 		}

@@ -476,9 +476,10 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 			protected static void DeepCopyNodeHelper( Node sourceNode, Node targetNode)
 			{
 				
-				// The copy takes the source's identifier, so after copying, source and copy share
-				// one identifier.
-				targetNode.SetUniqueIdentifier( sourceNode.UniqueIdentifier);
+				// A copy into another document takes the source's identifier; a copy in the same
+				// document keeps its own, so no two nodes of one document share an identifier.
+				if( sourceNode.ContainingDocument != targetNode.ContainingDocument)
+					targetNode.SetUniqueIdentifier( sourceNode.UniqueIdentifier);
 
 				if( !sourceNode.IsLeafNode)
 				{
@@ -498,9 +499,8 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 			/// </summary>
 			public virtual Node DeepCopy()
 			{
-				// This calls the root constructor, so the copy is a root whose Tree is itself and
-				// the cast to Tree applies.
-				Node copiedNode = new Node(ContainingDocument);
+				// The copy is a new root, a Tree of its own.
+				Node copiedNode = new Tree(ContainingDocument);
 				DeepCopyNodeHelper( this, copiedNode);
 				return copiedNode;
 			}
@@ -514,7 +514,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 				Node parent = this._ParentNode;
 				ArrayList siblings = parent._ChildrenArrayList;
 				// With one sibling, Clear and RemoveAt give the same result; either way the
-				// removed node keeps its _ParentNode and still reports that parent.
+				// removed node then drops its parent and becomes a root.
 				if( siblings.Count == 1)
 				{
 					parent._ChildrenArrayList.Clear();
@@ -525,6 +525,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 					// evaluated as the argument.
 					siblings.RemoveAt( IndexInParent);
 				}
+				this._ParentNode = null;
 				OnRemoved( new NodeEventArgs( this));
 			}
 		#endregion
@@ -784,6 +785,11 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 		{
 			// This node must already have a parent, because PruneNode reads the parent's child
 			// list. The index is applied after removal, so it counts the remaining siblings.
+			// Moving a node under itself or one of its descendants is refused.
+			if( parent.IsAncestorNode( this))
+			{
+				throw new InvalidOperationException("You cannot insert a copy or move a node to a child of itself");
+			}
 			this.PruneNode();
 			parent.InsertChild( this, index);
 		}

@@ -87,6 +87,11 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
                         .Replace("{Ubiquity:Element:ID}", _DiagramObjectID)
                         .Replace("{Ubiquity:Element:IDNoSpace}", _DiagramObjectID.Replace(" ", "_"));
 
+                    // A page field fragment, emitted while no element annotation is set, takes the
+                    // page's own annotation values.
+                    if (_Annotation == null && KeyName.Length > 0)
+                        s = ReplaceFields(s, _Document.GetAnnotation(_Page), KeyName, "Page");
+
                     if (_Annotation != null)
                     {
                         // Assumes the annotated object is a DiagramObject; other types make the

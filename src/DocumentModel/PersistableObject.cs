@@ -75,10 +75,10 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
             ArrayList al = new ArrayList();
             foreach (WeakReference wr in ht.Values)
             {
-                // Same two-step read as in GetObject, so a Target that dies between the check and
-                // the read is added to the list as null.
-                if (wr.IsAlive)
-                    al.Add(wr.Target);
+                // The target is read once, so one that dies meanwhile is left out, not added as null.
+                object target = wr.Target;
+                if (target != null)
+                    al.Add(target);
             }
             return (PersistableObject[])al.ToArray(typeof(PersistableObject));
         }
@@ -318,6 +318,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
         public virtual void Associate(Quaratia.Legacy.Version3_1.DocumentModel.Saving.DocumentPersistenceContext.ObjectPersistenceContext ctx)
         {
             this._AssociatedContext = ctx;
+            OnContextAssociated(EventArgs.Empty);
         }
 
         /// <summary>
@@ -329,6 +330,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
         public virtual void Dissociate()
         {
             this._AssociatedContext = null;
+            OnContextDissociated(EventArgs.Empty);
         }
 
         /// <summary>

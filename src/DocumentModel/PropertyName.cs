@@ -38,9 +38,9 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 		public override void LoadObjectData()
 		{
 			_Name = (string)((Scalar)AssociatedContext.GetEntry("name")).Value;
-			// A saved id is never read back, so every load gives each property name a new
-			// identifier.
-			_PropertyNameId = Guid.NewGuid();
+			// A saved id is read back; a file without one gives the property name a new identifier.
+			Scalar id = (Scalar)AssociatedContext.GetEntry("property-name-id");
+			_PropertyNameId = (id == null) ? Guid.NewGuid() : new Guid((string)id.Value);
 		}
 	}
 }

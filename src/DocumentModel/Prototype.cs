@@ -264,7 +264,6 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 		{
 			DocumentPropertyKey specialKey = _Document.GetPropertyKey("Quaratia::DiagramObject");
 			InitializeFields(_ElementFields, specialKey, new string[]{"Label"});
-			InitializeFields(_ElementFields, specialKey, new string[]{});
 		}
 		/// <summary>
 		/// The names to keep are the special fields first, then the key names in key order. A name
@@ -328,6 +327,11 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 							contained = true;
 							break;
 						}
+					}
+					// A repeat of an earlier entry goes too, so the loop ends.
+					for (int k = 0; k < i && contained; k++)
+					{
+						contained = !((SelectObject)fieldsArrayList[k]).TextValue.Equals(currentField);
 					}
 					if (!contained)
 					{

@@ -372,6 +372,11 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 							break;
 						}
 					}
+					// A repeat of an earlier entry goes too, so the loop ends.
+					for(int k = 0; k < j && stillValid; k++)
+					{
+						stillValid = !((SelectObject) fieldsArrayList[k]).TextValue.Equals(text);
+					}
 				
 					if(!stillValid)
 					{

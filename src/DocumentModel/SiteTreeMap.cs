@@ -20,8 +20,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 		}
 
 		/// <summary>
-		/// Saves the page as an object reference but reloads a Scalar value, so the two sides must
-		/// agree on what is stored.
+		/// Saves the page as an object reference and reloads the page it refers to.
 		/// </summary>
 		protected override Saveable GetSaveable(object data, DocumentPersistenceContext docCtx)
 		{
@@ -30,8 +29,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 
 		protected override object LoadSaveable(Saveable savedData)
 		{
-			Scalar pageGuid = (Scalar) savedData;
-			return pageGuid.Value;
+			return ((ObjectReference) savedData).ReferredObject;
 		}
 
 	}

@@ -250,6 +250,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 				_NodeTable[n] = (Page) ((ObjectReference)table.GetEntry(k)).ReferredObject;
 
 				n.ChildAdded += new NodeEventHandler(Node_ChildAdded);
+				n.Removed += new NodeEventHandler(Node_Removed);
 			}
 
 			// The tree is restored from its own entry, separate from the node table.

@@ -46,7 +46,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 				// make sure we don't have any conflicting template names
 				if(newDesignDoc.TemplateLibrary.HasLibraryElement(etem.Name))
 				{
-					etem.Name = newDesignDoc.ReferenceLibrary.GetUniqueUnusedName(newTLE.ContainedTemplate.Name + " {0}");
+					etem.Name = newDesignDoc.TemplateLibrary.GetUniqueUnusedName(etem.Name + " {0}");
 				}
 
 				newTLE.ContainedTemplate = etem;

@@ -25,7 +25,7 @@ namespace Quaratia.Legacy.Version3_1.Editors
 		/// <summary>
 		/// Recomputes the panel's capabilities as the bitwise AND of every child editor's flags, so
 		/// a feature stays available only if all child editors support it. It also pushes the
-		/// current controller down to each child. It raises no CapabilitiesChanged event itself.
+		/// current controller down to each child, and raises CapabilitiesChanged when the set changes.
 		/// </summary>
 		private void ResetCapabilities() 
 		{
@@ -44,7 +44,10 @@ namespace Quaratia.Legacy.Version3_1.Editors
 			}
 
 			// empty panel has no capabilities.
+			TextEditCapabilities oldCap = _Capabilities;
 			_Capabilities = ctlCount == 0 ? TextEditCapabilities.None : newCap;
+			if(_Capabilities != oldCap)
+				OnCapabilitiesChanged(EventArgs.Empty);
 		}
 
 		// ------ Event handlers -------
@@ -64,8 +67,7 @@ namespace Quaratia.Legacy.Version3_1.Editors
 			{
 				iEditor.Controller = _Controller;
 				// Subscribing lets a child's later capability change update the panel's combined
-				// set. The handler is never unsubscribed on removal, so a removed child that
-				// raises the event still triggers a recompute here.
+				// set. The handler is unsubscribed when the child is removed.
 				iEditor.CapabilitiesChanged += new EventHandler(Control_CapabilitiesChanged);
 				this.ResetCapabilities();
 			}
@@ -83,6 +85,7 @@ namespace Quaratia.Legacy.Version3_1.Editors
 				// The child is detached before the recompute, but it is still in Controls at this
 				// point, so it may still be counted in the AND.
 				iEditor.Controller = null;
+				iEditor.CapabilitiesChanged -= new EventHandler(Control_CapabilitiesChanged);
 				this.ResetCapabilities();
 			}
 

@@ -124,7 +124,7 @@ namespace Quaratia.Legacy.Version3_1.Editors
             // The clipboard is swapped temporarily so the box pastes tab-free plain text. The
             // caller's original data object is put back afterwards.
             IDataObject iData = Clipboard.GetDataObject();
-            string text = (string)iData.GetData(typeof(string));
+            string text = iData == null ? null : (string)iData.GetData(typeof(string));
             if (text != null)
             {
                 // Each tab becomes five spaces, e.g. "a\tb" becomes "a     b".
@@ -140,7 +140,8 @@ namespace Quaratia.Legacy.Version3_1.Editors
             // Pasting only the Text format drops any rich formatting from the clipboard.
             Paste(DataFormats.GetFormat(DataFormats.Text));
             // Restores the original clipboard contents, including non-text formats.
-            Clipboard.SetDataObject(iData);
+            if (iData != null)
+                Clipboard.SetDataObject(iData);
         }
 
         #endregion

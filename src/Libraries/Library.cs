@@ -96,6 +96,8 @@ namespace Quaratia.Legacy.Version3_1.Libraries
         void LibraryElement_Renamed(object sender, EventArgs e)
         {
             LibraryElement le=(LibraryElement)sender;
+            if (IsNameCollision(le.Name, _Elements))
+                throw new InvalidOperationException("You cannot have two elements with the same name.");
             foreach(string key in _Elements.Keys)
             {
                 if (_Elements[key].Equals(le))
@@ -213,8 +215,8 @@ namespace Quaratia.Legacy.Version3_1.Libraries
         }
 
         /// <summary>
-        /// The loaded elements get no Renamed subscription and no ParentLibrary here, unlike
-        /// elements added through AddElement.
+        /// The loaded elements get the Renamed subscription, like elements added through
+        /// AddElement, but no ParentLibrary here.
         /// </summary>
         public override void LoadObjectData()
         {
@@ -224,6 +226,7 @@ namespace Quaratia.Legacy.Version3_1.Libraries
             {
                 ObjectReference r = (ObjectReference)o;
                 _LibraryElements.Add((ILibraryElement)r.ReferredObject);
+                ((ILibraryElement)r.ReferredObject).Renamed += new EventHandler(LibraryElement_Renamed);
             }
             KeyedDictionary ht = (KeyedDictionary)AssociatedContext.GetEntry("elements");
             foreach (Keyable k in ht.Keys)

@@ -39,10 +39,10 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Edit
 
 		public override void RollBack()
 		{
-			// Children roll back in the same array order as Commit, then the base runs.
-			foreach(DocumentEdit de in _Edits)
+			// Children roll back in the reverse of the Commit order, then the base runs.
+			for(int i = _Edits.Length - 1; i >= 0; i--)
 			{
-				de.RollBack();
+				_Edits[i].RollBack();
 			}
 			base.RollBack ();
 		}

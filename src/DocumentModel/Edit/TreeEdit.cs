@@ -166,6 +166,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Edit
 
             Page p = ((DesignDocument)EditNode.ContainingDocument).Sitemap.GetPage(EditNode);
             _RollBackInfo["Page"] = p;
+            _RollBackInfo["Annotation"] = ((DesignDocument)EditNode.ContainingDocument).GetAnnotation(p);
 
             this.OldParentNode = EditNode.ParentNode;
             this.OldIndexInParent = EditNode.IndexInParent;
@@ -181,9 +182,10 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Edit
 
             Page p = (Page)_RollBackInfo["Page"];
 
-            // The node goes back in its old place, but the annotation removed on delete is not
-            // restored here.
+            // The node goes back in its old place, and the annotation removed on delete with it.
             parentNode.InsertChild(EditNode, indexInParent);
+            if (_RollBackInfo["Annotation"] != null)
+                ((DesignDocument)EditNode.ContainingDocument).AddAnnotation(p, (Annotation)_RollBackInfo["Annotation"]);
         }
 
         public override void RollBack()

@@ -179,9 +179,8 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Generators
 
 			//remove old values that don't exist anymore
 			int currentFieldCount = currentFields.Length;
-			// One backward pass already removes every stale entry; the loop repeats only while the
-			// list is still longer than currentFields, e.g. when a name appears twice. If
-			// duplicates of valid names remain, this condition never becomes false.
+			// One backward pass removes every stale entry and every repeat of an earlier entry, so
+			// the list is no longer than currentFields afterwards.
 			do
 			{
 				for(int i=fieldsArrayList.Count-1; i>=0; i--)
@@ -195,6 +194,10 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Generators
 							exists = true;
 							break;
 						}
+					}
+					for(int k=0; k<i && exists; k++)
+					{
+						exists = !((SelectObject)fieldsArrayList[k]).TextValue.Equals(test);
 					}
 					if(!exists)
 					{

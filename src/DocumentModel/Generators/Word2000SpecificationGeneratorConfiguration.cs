@@ -135,9 +135,21 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Generators
 				File.Delete(_PostscriptDocPath);
 			}
 
-			// The template is always reset from the copy next to the executable, even when a
-			// template entry was saved.
-			File.Copy(Application.StartupPath+"\\QuaratiaTemplate.dot", _TemplateDocPath, true);
+			// A saved template entry is restored; without one the template is reset from the copy
+			// next to the executable.
+			if(this.AssociatedContext.GetEntry("template") != null)
+			{
+				Stream templateStream = ((BinaryData) this.AssociatedContext.GetEntry("template")).Data;
+				FileStream fs = File.Create(_TemplateDocPath);
+				byte[] bytes = new byte[templateStream.Length];
+				templateStream.Read(bytes, 0, (int) templateStream.Length);
+				fs.Write(bytes, 0, bytes.Length);
+				fs.Close();
+			}
+			else
+			{
+				File.Copy(Application.StartupPath+"\\QuaratiaTemplate.dot", _TemplateDocPath, true);
+			}
 		}
 	}
 }

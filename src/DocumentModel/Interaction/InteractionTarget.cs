@@ -45,8 +45,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Interaction
 			// Booleans are stored as their ToString text ("True"/"False"); LoadObjectData reads
 			// them back by comparing against "False" only.
 			AssociatedContext.SaveEntry("target-is-page",new Scalar(_TargetIsPage.ToString(),AssociatedContext.DocumentContext));
-			// The page is saved as an object reference, but loading reads this entry back as a
-			// Scalar holding a Guid into _TargetPagePackageId, not into _TargetPage.
+			// The page is saved as an object reference; loading reads its id into _TargetPagePackageId.
 			AssociatedContext.SaveEntry("target-page-id",new ObjectReference(_TargetPage,AssociatedContext.DocumentContext));
 		}
 
@@ -58,7 +57,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Interaction
 			// differently cased value.
 			_TargetIsPage = ( ((Scalar)AssociatedContext.GetEntry("target-is-page")).Value.Equals("False")? false:true);
 
-			_TargetPagePackageId = (Guid)((Scalar)AssociatedContext.GetEntry("target-page-id")).Value;
+			_TargetPagePackageId = ((ObjectReference)AssociatedContext.GetEntry("target-page-id")).ReferredObjectId;
 		}
 
 		public override string TypeName

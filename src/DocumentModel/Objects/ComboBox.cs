@@ -77,7 +77,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects {
       gfx.ResetTransform();
 
       Brush br = new SolidBrush(FillColor);
-      gfx.FillRectangle(br,rect);
+      gfx.FillRectangle(br,drawRectangle);
       br.Dispose();
 
       ControlPaint.DrawBorder3D(gfx,drawRectangle,Border3DStyle.Sunken);
@@ -102,6 +102,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects {
         StringFormat f = new StringFormat();
         f.Trimming = StringTrimming.Character;
         gfx.DrawString(item.TextValue,Font,textBrush,paintAreaTrans,f);
+        f.Dispose();
       }
       
       textBrush.Dispose();

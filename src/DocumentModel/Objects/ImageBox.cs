@@ -117,6 +117,8 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 			// same result.
 			if (_WasRolledBack)
 			{
+				// The extension is also set first, so the image is stored in its own format.
+				_EditedObject.ImageFileExtension = _NewExtension;
 				_EditedObject.DisplayedImage = _NewImage;
 				// The extension is assigned after the image because assigning a null image also
 				// clears the extension.
@@ -125,6 +127,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 			}
 			else
 			{
+				_EditedObject.ImageFileExtension = _NewExtension;
 				_EditedObject.DisplayedImage = _NewImage;
 				_EditedObject.ImageFileExtension = _NewExtension;
 				if (_AutoResize)
@@ -142,6 +145,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 		/// </summary>
 		public override void RollBack()
 		{
+			_EditedObject.ImageFileExtension = _OldExtension;
 			_EditedObject.DisplayedImage = _OldImage;
 			// Set after the image for the same reason as in Commit: a null image clears the
 			// extension.
@@ -385,6 +389,8 @@ src=""{4}"" border=""0"" alt=""""></span>
 			_DiagramEditor = diagEd;
 			OpenFileDialog ofd = _SaveDialog;
 			ofd.Filter = "GIF and JPEG (*.gif,*.jpg)|*.gif;*.jpg|Bitmap (.bmp)|*.bmp|Windows Metafile (*.wmf)|*.wmf|XBM (*.xbm)|*.xbm|ART (*.art)|*.art|All files (*.*)|*.*";
+			// A handler left from a cancelled dialog is dropped first, so it is attached once.
+			ofd.FileOk -= new CancelEventHandler(Editor_FileOk);
 			ofd.FileOk += new CancelEventHandler(Editor_FileOk);
 			// ModalDialog tells the caller to show the returned dialog modally.
 			mode = EditMode.ModalDialog;
@@ -409,6 +415,7 @@ src=""{4}"" border=""0"" alt=""""></span>
 			}
 			catch
 			{
+				ofd.FileOk -= new CancelEventHandler(Editor_FileOk);
 				MessageBox.Show(string.Format("There was an error loading {0}.", ofd.FileName));
 				return;
 			}

@@ -111,7 +111,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 			gfx.ResetTransform();
 
 			Brush fill = new SolidBrush(this.FillColor);
-			gfx.FillRectangle(fill, rect);
+			gfx.FillRectangle(fill, outer);
 			fill.Dispose();
 			
 			ControlPaint.DrawBorder3D(gfx, outer, Border3DStyle.Sunken);

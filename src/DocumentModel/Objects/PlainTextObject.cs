@@ -318,6 +318,9 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 		private void Render(Graphics gfx, RectangleF rect)
 		{
 			DualRectangle textRect = GetTextRectangle(gfx);
+			// The text rectangle follows rect, which is the moved rectangle during a drag.
+			textRect.X += rect.X - Rectangle.X;
+			textRect.Y += rect.Y - Rectangle.Y;
 			DualRectangle alignedRect = GetAlignedRectangle(gfx, textRect, Text, Font);
 
 			// GenericTypographic hands back a shared instance, so the changes below also affect
@@ -327,7 +330,8 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 			sf.Trimming = StringTrimming.Character;
 			sf.FormatFlags |= StringFormatFlags.LineLimit;
 
-			gfx.DrawString(Text, Font, new SolidBrush(ForeColor), alignedRect, sf);
+			using (Brush brush = new SolidBrush(ForeColor))
+				gfx.DrawString(Text, Font, brush, alignedRect, sf);
 		}
 
 		public override DiagramObject Copy(PersistableDocument newDoc)

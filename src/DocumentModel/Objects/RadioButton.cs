@@ -47,14 +47,16 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 		public override void CommitObjectData()
 		{
 			base.CommitObjectData();
-			// Only saving writes the group; LoadObjectData does not read "radio-group" back, so it
-			// stays empty after loading.
+			// LoadObjectData reads "radio-group" back where the file has it.
 			AssociatedContext.SaveEntry( "radio-group", new Scalar( this._RadioGroup, AssociatedContext.DocumentContext ) );
 		}
 
 		public override void LoadObjectData()
 		{
 			base.LoadObjectData();
+			Scalar radioGroup = (Scalar)AssociatedContext.GetEntry( "radio-group" );
+			if( radioGroup != null )
+				this._RadioGroup = (string)radioGroup.Value;
 		}
 
 		public override void Render( DiagramRenderingContext ctx )

@@ -233,6 +233,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 		    ControlledRichTextBox editor = _RTF_EDITOR;
 			  editor.Rtf = Rtf;
 			  editor.SelectAll();
+			  editor.SelectionFont = new Font(value, FontSize, Font.Style);
 
 			  Rtf = editor.Rtf;
 			  editor.Clear();
@@ -249,6 +250,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 				ControlledRichTextBox editor = _RTF_EDITOR;
 				editor.Rtf = Rtf;
 				editor.SelectAll();
+				editor.SelectionFont = new Font(FontName, value, Font.Style);
 
 			  Rtf = editor.Rtf;
 			  editor.Clear();
@@ -306,6 +308,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 				ControlledRichTextBox editor = _RTF_EDITOR;
 				editor.Rtf = Rtf;
 				editor.SelectAll();
+				editor.SelectionFont = new Font(FontName, FontSize, value ? Font.Style | FontStyle.Bold : Font.Style & ~FontStyle.Bold);
 
 				Rtf = editor.Rtf;
 				editor.Clear();
@@ -322,6 +325,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 				ControlledRichTextBox editor = _RTF_EDITOR;
 				editor.Rtf = Rtf;
 				editor.SelectAll();
+				editor.SelectionFont = new Font(FontName, FontSize, value ? Font.Style | FontStyle.Italic : Font.Style & ~FontStyle.Italic);
 
 				Rtf = editor.Rtf;
 				editor.Clear();
@@ -338,6 +342,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 				ControlledRichTextBox editor = _RTF_EDITOR;
 				editor.Rtf = Rtf;
 				editor.SelectAll();
+				editor.SelectionFont = new Font(FontName, FontSize, value ? Font.Style | FontStyle.Underline : Font.Style & ~FontStyle.Underline);
 
 				Rtf = editor.Rtf;
 				editor.Clear();
@@ -364,8 +369,9 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 			DualRectangle baseInval = (DualRectangle) base.GetInvalidRectangle(gfx, selected);
 			DualRectangle rtf = GetRichTextRectangle(gfx);
 
+			float bottom = Math.Max(rtf.Bottom, baseInval.Bottom);
 			baseInval.Y = Math.Min(rtf.Y, baseInval.Y);
-			baseInval.Height = Math.Max(rtf.Height, baseInval.Height);
+			baseInval.Height = bottom - baseInval.Y;
       
 			return (RectangleF) baseInval;
 		}
@@ -375,8 +381,9 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 			DualRectangle baseInval = (DualRectangle) base.GetInvalidMovedRectangle(gfx, selected);
 			DualRectangle rtf = GetRichTextRectangle(gfx);
 
+			float bottom = Math.Max(rtf.Bottom, baseInval.Bottom);
 			baseInval.Y = Math.Min(rtf.Y, baseInval.Y);
-			baseInval.Height = Math.Max(rtf.Height, baseInval.Height);
+			baseInval.Height = bottom - baseInval.Y;
 
 			return (RectangleF) baseInval;
 		}

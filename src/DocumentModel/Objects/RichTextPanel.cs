@@ -81,6 +81,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
                 Graphics gfx = editor.CreateGraphics();
                 DualRectangle rct = GetTextEditorRectangle(gfx);
                 gfx.Dispose();
+                editor.Dispose();
 
                 StringBuilder sb = hrc.Html;
                 sb.AppendFormat(
@@ -94,7 +95,7 @@ src=""{4}"" border=""0"" alt=""""></span>
 ",
                     hrc.CurrentScriptObjectId,
                     GetBaseStyles(hrc.ContainingReference),
-                    rct.Width.ToString() + htmlUnits, rct.Height.ToString() + htmlUnits,
+                    rct.Width.ToString(System.Globalization.CultureInfo.InvariantCulture) + htmlUnits, rct.Height.ToString(System.Globalization.CultureInfo.InvariantCulture) + htmlUnits,
                     hrc.ResourcePath + "/" + hrc.CurrentScriptObjectId + ".png"
                 );
 

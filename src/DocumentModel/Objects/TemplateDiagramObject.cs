@@ -74,7 +74,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 			gfx.SetClip(rect);
 			// Moving the origin to the rectangle's corner makes the inner diagram draw from its
 			// own origin there.
-			gfx.TranslateTransform(-rect.X, -rect.Y);
+			gfx.TranslateTransform(rect.X, rect.Y);
 			_ContainedReference.Diagram.Render(new DiagramRenderingContext(gfx, DiagramRenderType.Graphics));
 			gfx.Restore(oldState);
 		}

@@ -86,7 +86,13 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 			Brush whiteBrush = new SolidBrush((System.Drawing.Color.White));
 			gfx.FillRectangle(whiteBrush, rect);
 			whiteBrush.Dispose();
+			// The border is drawn in raw pixels, like the fill's bounds, then the transform is
+			// restored.
+			System.Drawing.Drawing2D.GraphicsState state = gfx.Save();
+			gfx.PageUnit = GraphicsUnit.Pixel;
+			gfx.ResetTransform();
 			ControlPaint.DrawBorder3D(gfx, boundsInPx, Border3DStyle.Sunken);
+			gfx.Restore(state);
 		}
 		public override string TypeName
 		{

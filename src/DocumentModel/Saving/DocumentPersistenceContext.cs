@@ -539,7 +539,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Saving
                 foreach(Keyable key in dict.Keys)
                 {
                     ObjectReference keyRef = key as ObjectReference;
-                    if (keyRef != null && keyRef.Type == ObjectReferenceType.Weak && !strongRefs.ContainsKey(keyRef.ReferredObject))
+                    if (keyRef != null && keyRef.Type == ObjectReferenceType.Weak && (keyRef.ReferredObject == null || !strongRefs.ContainsKey(keyRef.ReferredObject)))
                     {
                         dict.RemoveEntry(key);
                     }
@@ -548,7 +548,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Saving
                         RemoveUnusedWeakRefs(strongRefs, key);
                         Saveable savedValue = dict.GetEntry(key);
                         ObjectReference valRef = savedValue as ObjectReference;
-                        if (valRef != null && valRef.Type == ObjectReferenceType.Weak && !strongRefs.ContainsKey(valRef.ReferredObject))
+                        if (valRef != null && valRef.Type == ObjectReferenceType.Weak && (valRef.ReferredObject == null || !strongRefs.ContainsKey(valRef.ReferredObject)))
                         {
                             // A dangling weak value is kept under its key but replaced by a null
                             // reference.

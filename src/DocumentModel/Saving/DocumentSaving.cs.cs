@@ -108,10 +108,8 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Saving
 		}
 		public static DesignDocument LoadDesignDocument(string filename, PersistableDocument docTemplate, bool resetIds)
 		{
-			Stream str = File.OpenRead(filename);
-			DesignDocument retn = LoadDesignDocument(str, docTemplate, resetIds);
-			str.Close();
-			return retn;
+			using (Stream str = File.OpenRead(filename))
+				return LoadDesignDocument(str, docTemplate, resetIds);
 		}
 
 		public static DesignDocument LoadDesignDocument3Only(string filename)
@@ -120,15 +118,12 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Saving
 		}
 		public static DesignDocument LoadDesignDocument3Only(string filename, bool resetIds)
 		{
-			Stream str = File.OpenRead(filename);
-			if(IsUbiquityVersion2Document(str))
+			using (Stream str = File.OpenRead(filename))
 			{
-				str.Close();
-				return null;
+				if(IsUbiquityVersion2Document(str))
+					return null;
+				return LoadDesignDocumentVersion3(str, resetIds);
 			}
-			DesignDocument retn = LoadDesignDocumentVersion3(str, resetIds);
-			str.Close();
-			return retn;
 		}
 
 		public static DesignDocument LoadDesignDocument(Stream str, PersistableDocument docTemplate)
