@@ -177,6 +177,13 @@ namespace Quaratia.Legacy.Version3_1.Tests
 		}
 
 		[Fact]
+		public void APropertyNameKeepsItsStoredId()
+		{
+			Item interactions = _Doc.OfType("Quaratia:PropertyName").Single(n => (string)n["name"] == "Interactions1");
+			Assert.Equal("4a1e3c2b-5d6f-4789-9abc-def012345678", interactions["property-name-id"]);
+		}
+
+		[Fact]
 		public void ATemplateUsedOnAPageBecomesABackgroundReferenceAndAMasterPackage()
 		{
 			Item background = Converted.Pages(_Doc)["Contact"].Ref("diagram").RefList("diagram-objects").First();

@@ -587,8 +587,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 					// "&nbsp;&nbsp; " after the second.
 					string htmlNotes = page.Notes.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;")
 						.Replace("\r\n", "<BR>").Replace("\"", "&quot;")
-						.Replace("  ", "&nbsp; ").Replace("  ", "&nbsp; ")
-						.Replace("{", "{{").Replace("}", "}}");
+						.Replace("  ", "&nbsp; ").Replace("  ", "&nbsp; ");
 					html += 
 						"\r\n" +
 						"case \"" + EscapeScriptString(page.Name.Replace(" ", "")) + "\":\r\n" + 
