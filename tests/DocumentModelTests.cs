@@ -1,8 +1,11 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Quaratia.Legacy.Version3_1.DocumentModel;
+using Quaratia.Legacy.Version3_1.DocumentModel.DiagramEditor;
 using Quaratia.Legacy.Version3_1.DocumentModel.Edit;
 using Quaratia.Legacy.Version3_1.DocumentModel.Generators;
 using Quaratia.Legacy.Version3_1.DocumentModel.Objects;
@@ -97,6 +100,64 @@ namespace Quaratia.Legacy.Version3_1.Tests
 			Assert.Equal(new DiagramObject[] { a, c, d, b }, objects.Cast<DiagramObject>());
 			objects.BringForwardOneLevel(new DiagramObjectCollection(new DiagramObject[] { a, c }));
 			Assert.Equal(new DiagramObject[] { d, a, c, b }, objects.Cast<DiagramObject>());
+		}
+
+		/// <summary>
+		/// The footnote list follows the annotations of the objects on the page, nested ones too,
+		/// and a copy of the page's diagram leaves the original's listeners in place.
+		/// </summary>
+		[Fact]
+		public void TheFootnoteListFollowsAnnotatedObjects()
+		{
+			Diagram diagram = _Doc.Sitemap.GetPage(Home).Diagram;
+			int updated = 0;
+			diagram.AnnLinkListUpdated += (s, e) => updated++;
+			diagram.Copy(_Doc);
+			updated = 0;
+			RectangleObject outer = new RectangleObject(_Doc), inner = new RectangleObject(_Doc);
+			diagram.DiagramObjects.Add(outer);
+			outer.DiagramObjects.Add(inner);
+			_Doc.Annotate(inner);
+			Assert.True(diagram.IsAnnotatedOrLinked(inner));
+			Assert.NotEqual(0, updated);
+			diagram.DiagramObjects.Remove(outer);
+			Assert.False(diagram.IsAnnotatedOrLinked(inner));
+		}
+
+		[Fact]
+		public void ATemplateAddedUnderATakenNameGetsAFreeOne()
+		{
+			DesignDocument target = new DesignDocument();
+			Template existing = new Template(target);
+			existing.Name = "Master";
+			TemplateLibraryElement taken = new TemplateLibraryElement(target);
+			taken.ContainedTemplate = existing;
+			target.TemplateLibrary.AddElement(taken);
+			Template master = new Template(_Doc);
+			master.Name = "Master";
+			Template added = master.AddTemplateToDocument(target, false);
+			Assert.Equal("Master 1", added.Name);
+			Assert.Equal(2, target.TemplateLibrary.Elements.Length);
+		}
+
+		[Fact]
+		public void HtmlStyleNumbersDoNotFollowTheCulture()
+		{
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				HorizontalLine line = new HorizontalLine(_Doc);
+				line.BorderWidth = 1.5f;
+				HtmlRenderingContext html = new HtmlRenderingContext();
+				html.CurrentObject = line;
+				line.Render(new DiagramRenderingContext(html, DiagramRenderType.Html));
+				Assert.Contains("solid 1.5px", html.Html.ToString());
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]

@@ -1286,7 +1286,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 		{
 			// A width of 0 is written as 1px, so a zero-width border still shows in HTML.
 			return String.Format("border-style:solid; border-width:{0}; border-color:{1}",
-								 this.BorderWidth == 0 ? "1px" : this.BorderWidth.ToString(System.Globalization.CultureInfo.InvariantCulture) + "px",
+								 this.BorderWidth == 0 ? "1px" : this.BorderWidth.ToString(_BaseCulture) + "px",
 								 this.GetHexRgbValue(this.BorderColor));
 		}
 

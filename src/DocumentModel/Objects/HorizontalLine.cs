@@ -131,7 +131,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 			// on screen.
 			return string.Format("BORDER-TOP:{0} {1} {2}",
 				"solid",
-				(BorderWidth == 0) ? "1px" : BorderWidth.ToString(System.Globalization.CultureInfo.InvariantCulture) + "px",
+				(BorderWidth == 0) ? "1px" : BorderWidth.ToString(_BaseCulture) + "px",
 				GetHexRgbValue(BorderColor));
 		}
 

@@ -95,7 +95,7 @@ src=""{4}"" border=""0"" alt=""""></span>
 ",
                     hrc.CurrentScriptObjectId,
                     GetBaseStyles(hrc.ContainingReference),
-                    rct.Width.ToString(System.Globalization.CultureInfo.InvariantCulture) + htmlUnits, rct.Height.ToString(System.Globalization.CultureInfo.InvariantCulture) + htmlUnits,
+                    rct.Width.ToString(DiagramObject._BaseCulture) + htmlUnits, rct.Height.ToString(DiagramObject._BaseCulture) + htmlUnits,
                     hrc.ResourcePath + "/" + hrc.CurrentScriptObjectId + ".png"
                 );
 

@@ -189,13 +189,13 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
             Table parentTable = ((Table)this.Parent);
             parentTable.GetPosition(this, out currentRow, out currentColumn);
             string borderStr = string.Format("BORDER-TOP: {0} " + "solid {1};" +
-                    " BORDER-LEFT: {0} " + "solid {1};", (parentTable.BorderWidth == 0 ? "1px" : parentTable.BorderWidth.ToString(System.Globalization.CultureInfo.InvariantCulture) + "px"), GetHexRgbValue(parentTable.BorderColor));
+                    " BORDER-LEFT: {0} " + "solid {1};", (parentTable.BorderWidth == 0 ? "1px" : parentTable.BorderWidth.ToString(DiagramObject._BaseCulture) + "px"), GetHexRgbValue(parentTable.BorderColor));
             int rows = ((Table)this.Parent).Rows;
             int columns = ((Table)this.Parent).Columns;
             if (currentRow == rows - 1)
-                borderStr += string.Format(" BORDER-BOTTOM: {0} " + "solid {1};", (parentTable.BorderWidth == 0 ? "1px" : parentTable.BorderWidth.ToString(System.Globalization.CultureInfo.InvariantCulture) + "px"), GetHexRgbValue(parentTable.BorderColor));
+                borderStr += string.Format(" BORDER-BOTTOM: {0} " + "solid {1};", (parentTable.BorderWidth == 0 ? "1px" : parentTable.BorderWidth.ToString(DiagramObject._BaseCulture) + "px"), GetHexRgbValue(parentTable.BorderColor));
             if (currentColumn == columns - 1)
-                borderStr += string.Format(" BORDER-RIGHT: {0} " + "solid {1};", (parentTable.BorderWidth == 0 ? "1px" : parentTable.BorderWidth.ToString(System.Globalization.CultureInfo.InvariantCulture) + "px"), GetHexRgbValue(parentTable.BorderColor));
+                borderStr += string.Format(" BORDER-RIGHT: {0} " + "solid {1};", (parentTable.BorderWidth == 0 ? "1px" : parentTable.BorderWidth.ToString(DiagramObject._BaseCulture) + "px"), GetHexRgbValue(parentTable.BorderColor));
             return borderStr;
         }
 
