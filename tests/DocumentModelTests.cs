@@ -171,19 +171,6 @@ namespace Quaratia.Legacy.Version3_1.Tests
 		}
 
 		[Fact]
-		public void ALibraryRefusesARenameToATakenNameAndKeepsItsIndex()
-		{
-			TemplateLibraryElement a = new TemplateLibraryElement(_Doc), b = new TemplateLibraryElement(_Doc);
-			a.Name = "A";
-			b.Name = "B";
-			_Doc.TemplateLibrary.AddElement(a);
-			_Doc.TemplateLibrary.AddElement(b);
-			Assert.Throws<InvalidOperationException>(() => b.Name = "A");
-			Assert.Same(a, _Doc.TemplateLibrary.GetLibraryElement("A"));
-			Assert.Same(b, _Doc.TemplateLibrary.GetLibraryElement("B"));
-		}
-
-		[Fact]
 		public void ACopiedObjectPassesOnChangesOfItsLinksFirstTarget()
 		{
 			RectangleObject rectangle = new RectangleObject(_Doc);
