@@ -88,13 +88,13 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 		public abstract void RenderMove(DiagramEditor.DiagramRenderingContext context);
 
         /// <summary>
-        /// Checks if the DiagramObject is a public DiagramObject.  Returns true if so.
+        /// Checks if the DiagramObject is an internal DiagramObject.  Returns true if so.
         /// </summary>
         /// <param name="obj">The diagram object to check the type of.</param>
-        /// <returns><c>bool</c> true if the given DiagramObject is public, otherwise false.</returns>
-        public static bool Ispublic(DiagramObject obj)
+        /// <returns><c>bool</c> true if the given DiagramObject is internal, otherwise false.</returns>
+        public static bool IsInternal(DiagramObject obj)
         {
-            return obj is Quaratia.Legacy.Version3_1.DocumentModel.Objects.IpublicDiagramObject;
+            return obj is Quaratia.Legacy.Version3_1.DocumentModel.Objects.IInternalDiagramObject;
         }
         #region Events
 

@@ -94,7 +94,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects {
       SelectObject[] selected = SelectedObjects;
       SelectObject item = (selected.Length > 0 ? selected[0] : null);
       if (item != null) {
-        DualRectangle paintArea = new DualRectangle((float)drawRectangle.X,(float)drawRectangle.Y,(float)(drawRectangle.Width-scrollbarWidth),(float)drawRectangle.Height);
+        DualRectangle paintArea = new DualRectangle(drawRectangle.X,drawRectangle.Y,drawRectangle.Width-scrollbarWidth,drawRectangle.Height);
         DualRectangle paintAreaTrans = DrawingFunctions.TransformRectangle(CoordinateSpace.World,CoordinateSpace.Device,paintArea,gfx);
         // The height is clamped to one line of text, so long text is trimmed by character rather
         // than wrapped.

@@ -126,7 +126,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 		private void Editor_VisibleChanged(object sender, EventArgs e)
 		{
 			Panel container = _EDITOR_CONTAINER;
-			if(container.Visible == true)
+			if(container.Visible)
 			{
 				_HasBeenVisible = true;
 			}

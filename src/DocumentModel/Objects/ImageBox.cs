@@ -452,7 +452,7 @@ src=""{4}"" border=""0"" alt=""""></span>
 					DrawingFunctions.TransformRectangle(CoordinateSpace.World, CoordinateSpace.Device, imageRectangle, gfx);
 
 				// If the image's size differs from the Rectangle's size, resize the object to match the image
-				ResizeBox bottomRight = (ResizeBox)ResizeBoxes[ResizeBoxPosition.BottomRight];
+				ResizeBox bottomRight = ResizeBoxes[ResizeBoxPosition.BottomRight];
 				DrawingSize newSize = deviceRect.Size - bottomRight.Offset;
 				// The bottom-right handle is moved in both directions, then Resize() updates the
 				// object from it.

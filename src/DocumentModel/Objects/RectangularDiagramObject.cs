@@ -94,9 +94,9 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects {
 		/// </summary>
 		public override DualRectangle Rectangle {
 			get {
-				ResizeBox topRight = (ResizeBox)this.ResizeBoxes[ResizeBoxPosition.BottomRight];
-				if( null != topRight )
-					return new DualRectangle( Location, topRight.Offset );
+				ResizeBox bottomRight = this.ResizeBoxes[ResizeBoxPosition.BottomRight];
+				if( null != bottomRight )
+					return new DualRectangle( Location, bottomRight.Offset );
 				
 				return DualRectangle.Empty;
 			}

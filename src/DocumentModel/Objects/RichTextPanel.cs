@@ -102,7 +102,7 @@ src=""{4}"" border=""0"" alt=""""></span>
                 // The panel is rendered alone in a temporary diagram so the PNG holds only its
                 // text.
                 Diagram d = new Diagram(false, ContainingDocument,
-                    new DiagramObjectCollection((DiagramObject)this));
+                    new DiagramObjectCollection(this));
                 Image txt = d.RenderBitmap(true, false);
 
                 // A failure writing the PNG is ignored, so the page is still produced and simply

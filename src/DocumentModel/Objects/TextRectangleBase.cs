@@ -181,7 +181,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects
 			set 
 			{
 				_IsEmpty = value;
-				if(value == true)
+				if(value)
 				{
 					RichTextPanel txtPanel = (RichTextPanel)this.DiagramObjects[0];
 					txtPanel.ClearStyleOverrides();

@@ -114,7 +114,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Objects {
 		private string GetVLineBorderStyles() {
 			return string.Format( "BORDER-LEFT:{0} {1} {2}", 
 				"solid",
-				BorderWidth == 0.0f ? "1px" : (string) (BorderWidth.ToString(_BaseCulture) + "px"),
+				BorderWidth == 0.0f ? "1px" : BorderWidth.ToString(_BaseCulture) + "px",
 				GetHexRgbValue( BorderColor )
 				);
 		}
