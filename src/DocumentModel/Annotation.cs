@@ -154,7 +154,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 			}
 			_Label = ((Scalar)AssociatedContext.GetEntry("label")).Value.ToString();
 			// Loading reads "annotated-object", which CommitObjectData here does not write.
-			_AnnotatedObject = (PersistableObject)((ObjectReference)AssociatedContext.GetEntry("annotated-object")).ReferredObject;
+			_AnnotatedObject = ((ObjectReference)AssociatedContext.GetEntry("annotated-object")).ReferredObject;
 			KeyedDictionary values = (KeyedDictionary)AssociatedContext.GetEntry("values");
 			foreach (Keyable key in values.Keys)
 			{

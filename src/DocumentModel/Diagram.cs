@@ -141,12 +141,12 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 
 		private void AttachDiagramObjectEvents()
 		{
-			AttachDiagramObjectEvents((IDiagramObjectContainer)this);
+			AttachDiagramObjectEvents(this);
 		}
 
 		private void DetachDiagramObjectEvents()
 		{
-			DetachDiagramObjectEvents((IDiagramObjectContainer)this);
+			DetachDiagramObjectEvents(this);
 		}
 
 		private void AttachDocumentEvents()
@@ -362,14 +362,14 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 			Rectangle drawingRectAsInt = (Rectangle)drawingRect;
 			// One pixel is added to each side so the last partial pixel row and column are not cut
 			// off by the conversion to int.
-			drawingRectAsInt.Width += (int)1;
-			drawingRectAsInt.Height += (int)1;
+			drawingRectAsInt.Width += 1;
+			drawingRectAsInt.Height += 1;
 
 			// Without offsetZero the bitmap runs from the device origin, so the page keeps its
 			// position in the image.
 			Bitmap outputBitmap = (offsetZero) ? new Bitmap(drawingRectAsInt.Width, drawingRectAsInt.Height, PixelFormat.Format32bppArgb) : new Bitmap(drawingRectAsInt.Right, drawingRectAsInt.Bottom, PixelFormat.Format32bppArgb);
 
-			RenderImage(outputBitmap, offsetZero, (PointF)renderRect.Location, new SizeF((float)outputBitmap.Width, (float)outputBitmap.Height), Color.Transparent);
+			RenderImage(outputBitmap, offsetZero, (PointF)renderRect.Location, new SizeF(outputBitmap.Width, outputBitmap.Height), Color.Transparent);
 
 			tempGfx.Dispose();
 			tempBitmap.Dispose();

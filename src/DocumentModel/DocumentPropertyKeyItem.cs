@@ -69,7 +69,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 		{
 			get
 			{
-				ArrayList surish = new ArrayList();
+				ArrayList items = new ArrayList();
 				// Splitting on both '\r' and '\n' makes a CRLF pair yield an empty piece; dropping
 				// empty pieces removes those and any blank lines, so "A\r\nB\r\n" gives {"A",
 				// "B"}.
@@ -77,11 +77,11 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 				{
 					if(item.Length > 0)
 					{
-						surish.Add(item);
+						items.Add(item);
 					}
 				}
 
-				return (string[])surish.ToArray(typeof(string));
+				return (string[])items.ToArray(typeof(string));
 			}
 		}
 

@@ -307,7 +307,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 				{
 					// Overwriting replaces the target's content and identifier but keeps the name
 					// it already had in the target document.
-					Page p = (Quaratia.Legacy.Version3_1.DocumentModel.Page)newDesignDoc.Sitemap.GetPageByPageFragmentIdentifier(PageFragmentIdentifier);
+					Page p = newDesignDoc.Sitemap.GetPageByPageFragmentIdentifier(PageFragmentIdentifier);
 					string origName = p.Name;
 					p.CopyFrom(this);
 					p.Name = origName;

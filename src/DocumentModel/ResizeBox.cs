@@ -294,27 +294,27 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 
 			SizeF movementOffset = SizeF.Empty;
 
-			if ( ( freedom & ResizeBoxMovementFreedom.LeftRight ) > (ResizeBoxMovementFreedom)0 )
+			if ( ( freedom & ResizeBoxMovementFreedom.LeftRight ) > 0 )
 			{
 				movementOffset.Width = offset.Width;
 			}
-			if ( ( freedom & ResizeBoxMovementFreedom.UpDown ) > (ResizeBoxMovementFreedom)0 )
+			if ( ( freedom & ResizeBoxMovementFreedom.UpDown ) > 0 )
 			{
 				movementOffset.Height = offset.Height;
 			}
-			if ( ( freedom & ResizeBoxMovementFreedom.DownLeft ) > (ResizeBoxMovementFreedom)0 )
+			if ( ( freedom & ResizeBoxMovementFreedom.DownLeft ) > 0 )
 			{
 				movementOffset = (SizeF)GetDiagonalOffset( (DualSize)offset, _Collection[ ResizeBoxPosition.TopLeft ], _Collection[ ResizeBoxPosition.BottomRight ], true );
 			}
-			if ( ( freedom & ResizeBoxMovementFreedom.DownRight ) > (ResizeBoxMovementFreedom)0 )
+			if ( ( freedom & ResizeBoxMovementFreedom.DownRight ) > 0 )
 			{
 				movementOffset = (SizeF)GetDiagonalOffset( (DualSize)offset, _Collection[ ResizeBoxPosition.TopRight ], _Collection[ ResizeBoxPosition.BottomLeft ], true );
 			}
-			if ( ( freedom & ResizeBoxMovementFreedom.UpLeft ) > (ResizeBoxMovementFreedom)0 )
+			if ( ( freedom & ResizeBoxMovementFreedom.UpLeft ) > 0 )
 			{
 				movementOffset = (SizeF)GetDiagonalOffset( (DualSize)offset, _Collection[ ResizeBoxPosition.TopLeft ], _Collection[ ResizeBoxPosition.BottomRight ], false );
 			}
-			if ( ( freedom & ResizeBoxMovementFreedom.UpRight ) > (ResizeBoxMovementFreedom)0 )
+			if ( ( freedom & ResizeBoxMovementFreedom.UpRight ) > 0 )
 			{
 				movementOffset = (SizeF)GetDiagonalOffset( (DualSize)offset, _Collection[ ResizeBoxPosition.TopRight ], _Collection[ ResizeBoxPosition.BottomLeft ], false );
 			}

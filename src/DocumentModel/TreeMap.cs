@@ -211,7 +211,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 		public virtual bool CanDrop(Node dragNode, Node dropNode)
 		{
 			// Refuses a drop onto the dragged node itself or any of its descendants.
-			return(IsChildOf(dropNode, dragNode) == false);
+			return(!IsChildOf(dropNode, dragNode));
 		}
 
 		/// <summary>
@@ -342,7 +342,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 			foreach(Node n in this._NodeTable.Keys)
 			{
 				// Pruned nodes stay in the table, so membership in the live tree is checked first.
-				if(this._Tree.AllArrayList.Contains(n) == true)
+				if(this._Tree.AllArrayList.Contains(n))
 				{
 					Page p = (Page) this._NodeTable[n];
 					if(p == page)
@@ -387,7 +387,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 
 		public override void LoadObjectData()
 		{
-			KeyedDictionary nodes = (KeyedDictionary) ((KeyedDictionary) this.AssociatedContext.GetEntry("node-table"));
+			KeyedDictionary nodes = (KeyedDictionary) this.AssociatedContext.GetEntry("node-table");
 
 			foreach(Keyable currentKey in nodes.Keys)
 			{
