@@ -10,7 +10,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Saving
 	/// </summary>
 	internal class KeyedDictionary : Saveable
 	{
-        private Hashtable _publicDictionary = new Hashtable();
+        private Hashtable _internalDictionary = new Hashtable();
 
         public KeyedDictionary(DocumentPersistenceContext ctx) : base(ctx)
         {
@@ -19,7 +19,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Saving
         public virtual void SaveEntry(Keyable key, Saveable val)
         {
             // An existing key is overwritten.
-            _publicDictionary[key] = val;
+            _internalDictionary[key] = val;
         }
 
         public virtual void SaveEntry(string key, Saveable val)
@@ -35,7 +35,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Saving
 
         public void WriteTable()
         {
-            foreach(Object o in _publicDictionary.Keys)
+            foreach(Object o in _internalDictionary.Keys)
             {
                 Scalar key = (Scalar)o;
             }
@@ -44,7 +44,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Saving
 		public virtual Saveable GetEntry(Keyable key)
 		{
 			// Returns null for a missing key.
-			return (Saveable)_publicDictionary[key];
+			return (Saveable)_internalDictionary[key];
 		}
 
 		public virtual Saveable GetEntry(string key)
@@ -59,12 +59,12 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Saving
 
 		public virtual bool ContainsKey(Scalar key)
 		{
-			return _publicDictionary.ContainsKey(key);
+			return _internalDictionary.ContainsKey(key);
 		}
 
 		public virtual void RemoveEntry(Saveable key)
 		{
-			_publicDictionary.Remove(key);
+			_internalDictionary.Remove(key);
 		}
 
 		/// <summary>
@@ -76,9 +76,9 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Saving
 			get
 			{
 				Keyable[] keys;
-                keys = new Keyable[_publicDictionary.Count];
+                keys = new Keyable[_internalDictionary.Count];
                 int i = 0;
-                foreach (Keyable key in _publicDictionary.Keys)
+                foreach (Keyable key in _internalDictionary.Keys)
                 {
                     keys[i++] = key;
                 }
@@ -90,7 +90,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Saving
 		{
 			get
 			{
-				return _publicDictionary.Count;
+				return _internalDictionary.Count;
 			}
 		}
 

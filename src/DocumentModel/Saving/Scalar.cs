@@ -113,26 +113,26 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.Saving
 	/// </summary>
 	internal class OrderedList : Saveable
 	{
-		System.Collections.ArrayList _publicList = new System.Collections.ArrayList();
+		System.Collections.ArrayList _internalList = new System.Collections.ArrayList();
 		public OrderedList(DocumentPersistenceContext ctx) : base(ctx)
 		{ }
 		public void SaveEntry(Saveable s)
 		{
-			_publicList.Add(s);
+			_internalList.Add(s);
 		}
 		public void RemoveAt(int i)
 		{
-			_publicList.RemoveAt(i);
+			_internalList.RemoveAt(i);
 		}
 		public Saveable[] Entries
 		{
-			get { return (Saveable[])_publicList.ToArray(typeof(Saveable)); }
+			get { return (Saveable[])_internalList.ToArray(typeof(Saveable)); }
 		}
 		public int Count
 		{
 			get
 			{
-				return _publicList.Count;
+				return _internalList.Count;
 			}
 		}
 	}
