@@ -61,9 +61,9 @@ namespace Quaratia.Legacy.Version3_1
 			MemoryStream inStream = new MemoryStream();
 			MemoryStream outStream = new MemoryStream();
 
-			StreamWriter _sw = new StreamWriter(inStream);
-			_sw.Write(data);
-			_sw.Flush();
+			StreamWriter sw = new StreamWriter(inStream);
+			sw.Write(data);
+			sw.Flush();
 			inStream.Seek(0, SeekOrigin.Begin);
 			
 			CryptoStream cs = new CryptoStream(inStream, new FromBase64Transform(), CryptoStreamMode.Read);

@@ -17,7 +17,7 @@ namespace Quaratia.Legacy.Version3_1.Drawing
 		}
 
 		public DualPoint( Point p)
-			: this((float)p.X, (float)p.Y)
+			: this(p.X, p.Y)
 		{
 		}
 

@@ -14,7 +14,7 @@ namespace Quaratia.Legacy.Version3_1.Drawing
 		{
 			_InnerSize = new SizeF(width, height);
 		}
-		public DualSize(Size s) : this((float)s.Width, (float)s.Height)
+		public DualSize(Size s) : this(s.Width, s.Height)
 		{}
 		
 		public float Height

@@ -12,7 +12,7 @@ namespace Quaratia.Legacy.Version3_1.Editors
 	{
 		private TextEditController _Controller = null;
 
-		private TextEditCapabilities _Capabilties = TextEditCapabilities.FontFamily |
+		private TextEditCapabilities _Capabilities = TextEditCapabilities.FontFamily |
 			TextEditCapabilities.FontSize |
 			TextEditCapabilities.Bold |
 			TextEditCapabilities.Italic |
@@ -62,12 +62,12 @@ namespace Quaratia.Legacy.Version3_1.Editors
 		{
 			get
 			{
-				return _Capabilties;
+				return _Capabilities;
 			}
 			set
 			{
 				// Font color can't be set for a textbox
-				_Capabilties = value & ~TextEditCapabilities.FontColor;
+				_Capabilities = value & ~TextEditCapabilities.FontColor;
 				OnCapabilitiesChanged(EventArgs.Empty);
 			}
 		}

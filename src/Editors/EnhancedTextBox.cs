@@ -102,7 +102,7 @@ namespace Quaratia.Legacy.Version3_1.Editors
 			}
 		}
 
-		#region IHanldesOwnUndo implementations
+		#region IHandlesOwnUndo implementations
 		void IHandlesOwnUndo.Undo()
 		{
 			// Calls TextBoxBase.Undo, which undoes only the last edit.
@@ -125,7 +125,7 @@ namespace Quaratia.Legacy.Version3_1.Editors
 		{
 			base.SelectAll();
 		}
-		#endregion IHanldesOwnUndo implementations
+		#endregion IHandlesOwnUndo implementations
 
 		public EnhancedTextBox()
 		{

@@ -35,7 +35,7 @@ namespace Quaratia.Legacy.Version3_1.Libraries
 				_ContainedReference = value;
 				LibraryDiagram.Clear();
 				// Resize the reference diagram object to match the contained reference
-				ReferenceDiagramObject dobj = new ReferenceDiagramObject( (PageFragment)value, LibraryDiagram.ContainingDocument );
+				ReferenceDiagramObject dobj = new ReferenceDiagramObject( value, LibraryDiagram.ContainingDocument );
 				DualSize origOffset = _ContainedReference.Diagram.Bounds.Size;
 				// Each side is at least 1 unit, so an empty fragment still gives a visible object.
 				DualSize newOffset = new DualSize( System.Math.Max(1f, origOffset.Width), System.Math.Max(1f, origOffset.Height) );
@@ -69,7 +69,7 @@ namespace Quaratia.Legacy.Version3_1.Libraries
 				{
 				    // The reference is renamed before the base raises Renamed, so listeners see
 				    // both names already updated.
-				    if ((PersistableObject)_ContainedReference != null)
+				    if (_ContainedReference != null)
 				    {
                         _ContainedReference.Name = value;
 				    }

@@ -76,8 +76,7 @@ namespace Quaratia.Legacy.Version3_1.Settings
 			}
 			set
 			{
-				string userId = value;
-				InterfaceStringSettings["classicUID"] = userId;
+				InterfaceStringSettings["classicUID"] = value;
 			}
 		}
 
