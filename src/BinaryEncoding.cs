@@ -40,8 +40,7 @@ namespace Quaratia.Legacy.Version3_1
             // The base64 output is plain ASCII, so reading it back with the default encoding gives
             // the same text.
             StreamReader sr = new StreamReader(msOut);
-            string ret = sr.ReadToEnd();
-            return ret;
+            return sr.ReadToEnd();
         }
     
         public static Stream DecodeBase64ToBinary(string data)
