@@ -1147,8 +1147,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 		{
 			if ( this.BorderWidth <= 0 )
                 return new DualSize(0,0);
-			DualSize ret = DrawingFunctions.TransformSize( CoordinateSpace.World,CoordinateSpace.Device,new DualSize(this.BorderWidth,this.BorderWidth),gfx);
-            return ret;
+			return DrawingFunctions.TransformSize( CoordinateSpace.World,CoordinateSpace.Device,new DualSize(this.BorderWidth,this.BorderWidth),gfx);
 		}
 
 		/// <summary>

@@ -137,8 +137,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 			// Masters get a blank 64x64 bitmap; folders return null.
 			if(!IsFolder(node))
 			{
-				System.Drawing.Bitmap finalImage = new System.Drawing.Bitmap(64,64);
-                return finalImage;
+				return new System.Drawing.Bitmap(64,64);
 			}
 			else
 			{

@@ -369,8 +369,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel
 			private Node AddChildCopy( Node nodeToCopy)
 			{
 				// Make a copy of the node.
-				Node result = new Node( ContainingDocument, this);
-				return result;
+				return new Node( ContainingDocument, this);
 			}
 
 			public void AddChild( Node node)

@@ -64,8 +64,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.DiagramEditor
 
 				if(_IdTable.Contains(key))
 				{
-					string htmlKey = _IdTable[key] as string;
-					return htmlKey;
+					return _IdTable[key] as string;
 				}
 				else
 				{
@@ -99,8 +98,7 @@ namespace Quaratia.Legacy.Version3_1.DocumentModel.DiagramEditor
 			DiagramObject child)
 		{
 			string key = GetKey(containingReference, child);
-			string htmlKey = _IdTable[key] as string;
-			return htmlKey;
+			return _IdTable[key] as string;
 		}
 
 		public string ResourcePath
